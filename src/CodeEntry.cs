@@ -1,0 +1,10 @@
+/// <summary>
+/// Bit length and code value for one symbol. Callers fill in Code before the bk helpers process the
+/// array.
+/// </summary>
+internal struct CodeEntry
+{
+	public int Bits;
+
+	public int Code;
+}
