@@ -172,7 +172,7 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 			// root below.
 			superPath = superPath.Replace("/Android/data/syvilia.alphabeatbox.bright/files", string.Empty);
 			
-			string nameFile = Codec.GetValue(ResourceStringProvider.LookupString(14294));
+			string nameFile = Codec.LoadString(ResourceStringProvider.LookupString(14294));
 			
 			caminhoMusica = ResourceStringProvider.LookupString(15796) + superPath + "/Android/data/syvilia.alphabeatbox.bright/files/" + nameFile;
 			
@@ -590,9 +590,9 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 								Codec.SetValue("customDuracaoRange", posInicio);
 								Codec.SetValue("customDuracaoRange_Pos2", posFim);
 								// The keys match those read back in PlotAudioDataPreview.
-								string cash166 = "tempInicio=" + posInicio + ";" + "tempFinal=" + posFim + ";" + "duracaoMusSinc=" + Codec.GetValue(ResourceStringProvider.LookupString(11373));
+								string cash166 = "tempInicio=" + posInicio + ";" + "tempFinal=" + posFim + ";" + "duracaoMusSinc=" + Codec.LoadString(ResourceStringProvider.LookupString(11373));
 								
-								FileHelper.WriteAllText(superPath + "/Android/data/syvilia.alphabeatbox.bright/files/" + Codec.GetValue(ResourceStringProvider.LookupString(11345)) + ResourceStringProvider.LookupString(12464), cash166);
+								FileHelper.WriteAllText(superPath + "/Android/data/syvilia.alphabeatbox.bright/files/" + Codec.LoadString(ResourceStringProvider.LookupString(11345)) + ResourceStringProvider.LookupString(12464), cash166);
 								fadeScript.FadeToLevel("bandTempe");
 							}
 						}

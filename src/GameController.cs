@@ -144,7 +144,7 @@ public class GameController : MonoBehaviour {
 				Camera.main.rect = new Rect(0, 0, 1, 0.6f);
 			}
 		}
-		if (Application.platform != RuntimePlatform.WindowsEditor){AdBanner.px(false);}
+		if (Application.platform != RuntimePlatform.WindowsEditor){AdBanner.Initialize(false);}
 		// -------------------------------------
 		idioma = PlayerPrefs.GetString (ResourceStringProvider.LookupString(15812)); //Recupera o idioma escolhido
 		carregaTextos(idioma);
@@ -197,12 +197,12 @@ public class GameController : MonoBehaviour {
 		
 		controlButton.onClick.AddListener(playPauseGC);
 		
-		if(Codec.ahl(ResourceStringProvider.LookupString(15730)) != string.Empty) {					
-			gamemode = Codec.ahl(ResourceStringProvider.LookupString(15730)); //Recupera o gamemode escolhido
+		if(Codec.LoadString(ResourceStringProvider.LookupString(15730)) != string.Empty) {					
+			gamemode = Codec.LoadString(ResourceStringProvider.LookupString(15730)); //Recupera o gamemode escolhido
 		}
 		
-		if(Codec.ahn(ResourceStringProvider.LookupString(15718)) != 0) {
-			StarCount = Codec.ahn(ResourceStringProvider.LookupString(15718));
+		if(Codec.LoadInt(ResourceStringProvider.LookupString(15718)) != 0) {
+			StarCount = Codec.LoadInt(ResourceStringProvider.LookupString(15718));
 		}
 		GameObject.Find(ResourceStringProvider.LookupString(15725)).guiText.text = string.Empty + StarCount;
 		
@@ -328,9 +328,9 @@ public class GameController : MonoBehaviour {
 		postemp = postemp - 0.2f; //Offset inicial
 
 		//Puxa a variavel calibração e ajusta a divisão original
-		postemp = postemp - Codec.ahn(ResourceStringProvider.LookupString(15615))*0.02083f;
+		postemp = postemp - Codec.LoadInt(ResourceStringProvider.LookupString(15615))*0.02083f;
 		velocidOriginal = postemp;
-		postemp = postemp + Codec.ahp(ResourceStringProvider.LookupString(15589));
+		postemp = postemp + Codec.LoadFloat(ResourceStringProvider.LookupString(15589));
 		
 		// Spawn lead time. StarCount shifts it in the same 0.02083 s steps and is saved and
 		// reapplied from the pause menu.
@@ -360,9 +360,9 @@ public class GameController : MonoBehaviour {
 
 		ativaControle (0);
 
-		nivel = Codec.ahn (ResourceStringProvider.LookupString(15462));
-		faixa = Codec.ahn (ResourceStringProvider.LookupString(15471));
-		som.od (nivel, faixa, delay);
+		nivel = Codec.LoadInt (ResourceStringProvider.LookupString(15462));
+		faixa = Codec.LoadInt (ResourceStringProvider.LookupString(15471));
+		som.BeginTrack (nivel, faixa, delay);
 		leitor.fu (nivel, gamemode, faixa);
 		
 		StartCoroutine (CountdownRoutine (true));
@@ -491,7 +491,7 @@ public class GameController : MonoBehaviour {
 		ativaFinalScreen=false;
 		regressiva.text = string.Empty;
 		colisao=false;
-		som.of (); //Inicia a musica
+		som.RequestStop (); //Inicia a musica
 	}
 
 	void ativaControle(int modo) {
@@ -525,7 +525,7 @@ public class GameController : MonoBehaviour {
 			return;
 		}
 
-		time = som.oj (); //Pega o tempo em segundos da musica
+		time = som.GetDisplayTime (); //Pega o tempo em segundos da musica
 		//Interpolacao de tempo para sincronizar as notas
 		if (Mathf.Round (time * 100f) / 100f == Mathf.Round (timeOld * 100f) / 100f) {
 			time = time + noteSize;
@@ -566,7 +566,7 @@ public class GameController : MonoBehaviour {
 			if (time > leitor.fy() && !isGameOver) { //acabou a musica
 				isGameOver=true;
 				ativaControle(0);
-				som.oh ();
+				som.ResetFlags ();
 				// Score is rounded and parsed with the invariant culture so the decimal separator
 				// does not depend on the device locale.
 				Final (int.Parse(string.Empty + Mathf.Round(score), ESP), nivel, gamemode); // Salva o score final
@@ -719,7 +719,7 @@ public class GameController : MonoBehaviour {
 					
 					if(!Setido){
 						Setido=true;
-						som.os(Setido);
+						som.SetDucked(Setido);
 					}
 				}
 			} else {
@@ -741,7 +741,7 @@ public class GameController : MonoBehaviour {
 						
 						if(Setido) {
 							Setido=false;
-							som.os(Setido);
+							som.SetDucked(Setido);
 						}
 					}
 				} else if(ot.acertada==1&&ot.acertRastro!=2&&leitor.fw(numeroOBJ,1)>0) {
@@ -898,7 +898,7 @@ public class GameController : MonoBehaviour {
 					tocaErro();
 					if(Setido) {
 						Setido=false;
-						som.os(Setido);
+						som.SetDucked(Setido);
 					}
 				}
 				forteNota [i] = false;
@@ -1025,10 +1025,10 @@ public class GameController : MonoBehaviour {
 				if (botaoSolto(15333, false)) { //Continuar com anuncio
 					GameObject.Find(ResourceStringProvider.LookupString(15333)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15561));
 					GameObject.Find(ResourceStringProvider.LookupString(15339)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15561));
-					int valor = Codec.ahn(ResourceStringProvider.LookupString(15314));
+					int valor = Codec.LoadInt(ResourceStringProvider.LookupString(15314));
 					// The stored counter goes up by 5 when an ad can be shown and by 1 otherwise.
 					if (Advertisement.IsReady()) {
-						Codec.ahm(ResourceStringProvider.LookupString(15314), valor + 5);
+						Codec.SetValue(ResourceStringProvider.LookupString(15314), valor + 5);
 						ShowOptions opcoes = new ShowOptions();
 						// The static delegate is created once and reused on every ad shown.
 						if (handleShowResult == null) {
@@ -1038,15 +1038,15 @@ public class GameController : MonoBehaviour {
 						Advertisement.Show(null, opcoes);
 						bannerAtivo = true;
 					} else {
-						Codec.ahm(ResourceStringProvider.LookupString(15314), valor + 1);
+						Codec.SetValue(ResourceStringProvider.LookupString(15314), valor + 1);
 					}
 					mostraBotoesFinais();
 				}
 				if (botaoSolto(15339, false)) {
 					GameObject.Find(ResourceStringProvider.LookupString(15333)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15561));
 					GameObject.Find(ResourceStringProvider.LookupString(15339)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15561));
-					int valor = Codec.ahn(ResourceStringProvider.LookupString(15314));
-					Codec.ahm(ResourceStringProvider.LookupString(15314), valor + 1);
+					int valor = Codec.LoadInt(ResourceStringProvider.LookupString(15314));
+					Codec.SetValue(ResourceStringProvider.LookupString(15314), valor + 1);
 					mostraBotoesFinais();
 				}
 				if (botaoSolto(15373, true)) { //Jogar de novo
@@ -1094,7 +1094,7 @@ public class GameController : MonoBehaviour {
 					GameObject.Find(ResourceStringProvider.LookupString(15136)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15367));
 					GameObject.Find(ResourceStringProvider.LookupString(15391)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15367));
 					GameObject.Find(ResourceStringProvider.LookupString(15145)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15367));
-					Codec.ahm(ResourceStringProvider.LookupString(15718), StarCount);
+					Codec.SetValue(ResourceStringProvider.LookupString(15718), StarCount);
 					// Recomputes the spawn lead from the saved StarCount, the same formula as in
 					// Start, so the new calibration works at once.
 					posicInstancia = postemp - StarCount * 0.02083f;
@@ -1201,7 +1201,7 @@ public class GameController : MonoBehaviour {
 			Screen.sleepTimeout = -1;
 			derrota = false;
 		}
-		som.og();
+		som.StopTrack();
 		// Removes from index 0 on all three lists together so they stay aligned.
 		while (notas.Count > 0) {
 			if (notas[0].Find(ResourceStringProvider.LookupString(15428))) {
@@ -1226,7 +1226,7 @@ public class GameController : MonoBehaviour {
 		forteScore=0;
 		
 		Setido=true;
-		som.os(Setido);
+		som.SetDucked(Setido);
 		
 		sequenciaMax=0;
 		percentual=0;
@@ -1345,18 +1345,18 @@ public class GameController : MonoBehaviour {
 	void Final(int scoreF,int sequenciaF, string opGamemode) { //Verifica se ha um novo recorde e salva
 		int recorde = 0;
 		string chave = ResourceStringProvider.LookupString(15944) + sequenciaF + opGamemode;
-		if (scoreF > Codec.ahn(chave)) {
+		if (scoreF > Codec.LoadInt(chave)) {
 			if (scoreF <= Mathf.Round(scoreTime + totalPforte + forteScore)) {
 				recorde = scoreF;
 			} else {
 				recorde = (int)Mathf.Round(scoreTime + totalPforte + forteScore);
 			}
-			Codec.ahm(chave, recorde);
+			Codec.SetValue(chave, recorde);
 			RemoteSave.agk(chave, recorde);
 		}
 		// A random marker is written locally and remotely on every finish, record or not.
 		string marca = string.Empty + UnityEngine.Random.value;
-		Codec.ahk(ResourceStringProvider.LookupString(15091) + opGamemode, marca);
+		Codec.SetValue(ResourceStringProvider.LookupString(15091) + opGamemode, marca);
 		RemoteSave.agj(ResourceStringProvider.LookupString(15091) + opGamemode, marca);
 		RemoteSave.ahc();
 		if (recorde > 0) {
@@ -1365,9 +1365,9 @@ public class GameController : MonoBehaviour {
 	}
 
 	IEnumerator SubmitScoreRoutine(int score, int level, string songName) { //Envia o recorde para o ranking online
-		int playerId = Codec.ahn(ResourceStringProvider.LookupString(14581));
-		string playerName = Codec.ahl(ResourceStringProvider.LookupString(14576));
-		int coinsStored = Codec.ahn(ResourceStringProvider.LookupString(14567));
+		int playerId = Codec.LoadInt(ResourceStringProvider.LookupString(14581));
+		string playerName = Codec.LoadString(ResourceStringProvider.LookupString(14576));
+		int coinsStored = Codec.LoadInt(ResourceStringProvider.LookupString(14567));
 		string separador = ResourceStringProvider.LookupString(14385);
 		WWWForm scoreForm = new WWWForm();
 		scoreForm.AddField(ResourceStringProvider.LookupString(14581), playerId);
@@ -1376,21 +1376,21 @@ public class GameController : MonoBehaviour {
 		scoreForm.AddField(ResourceStringProvider.LookupString(15944), level);
 		scoreForm.AddField(ResourceStringProvider.LookupString(14559), songName);
 		scoreForm.AddField(ResourceStringProvider.LookupString(14555), coinsStored);
-		scoreForm.AddField(ResourceStringProvider.LookupString(14532), Codec.ahl(ResourceStringProvider.LookupString(14542)));
-		// Last field is Codec.ahr over the same values joined by the separator, so changing any
+		scoreForm.AddField(ResourceStringProvider.LookupString(14532), Codec.LoadString(ResourceStringProvider.LookupString(14542)));
+		// Last field is Codec.StringToMD5Hash over the same values joined by the separator, so changing any
 		// field here means changing that string as well.
-		scoreForm.AddField(ResourceStringProvider.LookupString(14389), Codec.ahr(string.Concat(new object[] { playerId, separador, playerName, separador, score, separador, level, separador, songName, separador, coinsStored })));
+		scoreForm.AddField(ResourceStringProvider.LookupString(14389), Codec.StringToMD5Hash(string.Concat(new object[] { playerId, separador, playerName, separador, score, separador, level, separador, songName, separador, coinsStored })));
 		WWW scoreRequest = new WWW(urlServidor + ResourceStringProvider.LookupString(14399), scoreForm);
 		yield return scoreRequest;
 
 		if (!string.IsNullOrEmpty(scoreRequest.error)) {
 			Debug.Log(scoreRequest.error);
 			// On a failed post the stored value sent with the next form is cleared.
-			Codec.ahk(ResourceStringProvider.LookupString(14542), string.Empty);
+			Codec.SetValue(ResourceStringProvider.LookupString(14542), string.Empty);
 			yield break;
 		}
-		Codec.ahk(ResourceStringProvider.LookupString(14542), scoreRequest.text);
-		string rankValue = GameStatus.nm();
+		Codec.SetValue(ResourceStringProvider.LookupString(14542), scoreRequest.text);
+		string rankValue = GameStatus.JoinFriendKeys();
 		// With an empty GameStatus value, the ranking request uses the player id.
 		if (rankValue == string.Empty) {
 			rankValue = string.Empty + playerId;
@@ -1405,7 +1405,7 @@ public class GameController : MonoBehaviour {
 			Debug.Log(rankRequest.error);
 			yield break;
 		}
-		string fileName = Codec.ahr(ResourceStringProvider.LookupString(14415) + level);
+		string fileName = Codec.StringToMD5Hash(ResourceStringProvider.LookupString(14415) + level);
 		string filePath = Application.persistentDataPath + ResourceStringProvider.LookupString(14412);
 		// The ranking reply is cached only if the folder already exists; it is never created here.
 		if (DirectoryHelper.DirectoryExists(filePath)) {
@@ -1423,8 +1423,8 @@ public class GameController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Defeat screen: pauses, stops the music with som.oi, and waits 3 s before showing restart and
-	/// menu.
+	/// Defeat screen: pauses, stops the music with som.PauseTrack, and waits 3 s before showing
+	/// restart and menu.
 	/// </summary>
 	IEnumerator ResumeRoutine() { //Tela de derrota quando a barra esvazia
 		toqueSolto = false;
@@ -1442,7 +1442,7 @@ public class GameController : MonoBehaviour {
 		GameObject.Find(ResourceStringProvider.LookupString(15086)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15086));
 		GameObject.Find(ResourceStringProvider.LookupString(15593)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15618));
 		GameObject.Find(ResourceStringProvider.LookupString(15099)).transform.localPosition = new Vector3(0f, 0f, 0f);
-		som.oi();
+		som.PauseTrack();
 		yield return new WaitForSeconds(3f);
 		GameObject.Find(ResourceStringProvider.LookupString(14258)).transform.localPosition = new Vector3(0f, 0f, 0f);
 		GameObject.Find(ResourceStringProvider.LookupString(15557)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15301));
@@ -1471,7 +1471,7 @@ public class GameController : MonoBehaviour {
 		GameObject.Find (ResourceStringProvider.LookupString(15402)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15301));
 		GameObject.Find (ResourceStringProvider.LookupString(15099)).transform.localPosition = new Vector3(0f, 0f, 0f);
 		GameObject.Find (ResourceStringProvider.LookupString(15391)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15367));
-		som.oi();
+		som.PauseTrack();
 		StartCoroutine(AimDelayRoutine());
 	}
 
@@ -1504,7 +1504,7 @@ public class GameController : MonoBehaviour {
 		bannerAtivo = mostrar;
 		if (Application.platform != RuntimePlatform.WindowsEditor) {
 			yield return new WaitForSeconds(0.3f);
-			AdBanner.px(mostrar);
+			AdBanner.Initialize(mostrar);
 		}
 	}
 

@@ -248,7 +248,7 @@ public class ajustaAudio : MonoBehaviour {
 								float latencia = (somaChuteFinal/maiorB - 0.166f)/0.020833334f;
 								
 								int verife = (int)Mathf.Round(latencia);
-								Codec.ahm("latencia", verife);
+								Codec.SetValue("latencia", verife);
 
 								mensagem = "Sua latencia é ";
 								if(tipoMusica == "Samba"){

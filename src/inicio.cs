@@ -55,7 +55,7 @@ public class inicio : MonoBehaviour {
 	}
 		
 	void Start () {
-		basePath = PathProvider.GetDataPath();
+		basePath = PathProvider.GetDeviceId();
 		// Strips "/files" so Backup is created beside the data folder instead of inside it.
 		basePath = basePath.Replace("/files","");
 		if(!DirectoryHelper.DirectoryExists(basePath + "/Backup"))
@@ -101,7 +101,7 @@ public class inicio : MonoBehaviour {
 			
 			if(AndroidVer>18)
 			{
-				AdBanner.disableIM(false);
+				AdBanner.Initialize(false);
 			}
 			float density = AndroidReflection.DensityDPI;
 			float dispDensity = (AndroidReflection.XDPI + AndroidReflection.YDPI)/2;

@@ -109,20 +109,23 @@ public class menuMus : MonoBehaviour {
 		Screen.sleepTimeout = 60;
 	
 		if (Application.platform!=RuntimePlatform.WindowsEditor){
-			AdBanner.px(true);
+			AdBanner.Initialize(true);
 		}
 	
-		scoreSuffix	= Codec.ahl(ResourceStringProvider.LookupString(15730));
-		localSaveVersion	= Codec.ahl(ResourceStringProvider.LookupString(15091) + scoreSuffix);
+		// An empty stored mode keeps the default, as GameController does when it saves records.
+		if (Codec.LoadString(ResourceStringProvider.LookupString(15730)) != string.Empty) {
+			scoreSuffix	= Codec.LoadString(ResourceStringProvider.LookupString(15730));
+		}
+		localSaveVersion	= Codec.LoadString(ResourceStringProvider.LookupString(15091) + scoreSuffix);
 		remoteSaveVersion	= RemoteSave.ago(ResourceStringProvider.LookupString(15091) + scoreSuffix);
 
-		fbLoggedIn = Codec.ahl("fbLogado");
+		fbLoggedIn = Codec.LoadString("fbLogado");
 	
 		songList	= GetComponent<musListX>();
 		clCtrlFB = GetComponent<FacebookController>();
 		clFade	= GetComponent<fadeUI>();
 
-		basePath = PathProvider.qf();
+		basePath = PathProvider.GetDeviceId();
 		basePath = basePath.Replace (ResourceStringProvider.LookupString(14213), String.Empty);
 
 		// The second directory is created only in the branch where the first was missing.
@@ -174,14 +177,14 @@ public class menuMus : MonoBehaviour {
 			yield return null;
 		}
 
-		unlockedCount = Codec.ahn (ResourceStringProvider.LookupString(14567));
-		listMode = Codec.ahn (ResourceStringProvider.LookupString(12323));
+		unlockedCount = Codec.LoadInt (ResourceStringProvider.LookupString(14567));
+		listMode = Codec.LoadInt (ResourceStringProvider.LookupString(12323));
 		
 		// Saves with more than 7 unlocked songs that are still in mode 0 are moved to mode 1 and
 		// persisted, so the mode chooser is no longer offered.
 		if (unlockedCount > 7 && listMode == 0) {
 			listMode = 1;
-			Codec.ahm(ResourceStringProvider.LookupString(12323), listMode);
+			Codec.SetValue(ResourceStringProvider.LookupString(12323), listMode);
 		}
 		GameObject.Find(ResourceStringProvider.LookupString(13587)).GetComponent<Animator>().Play (ResourceStringProvider.LookupString(15367));
 
@@ -220,8 +223,8 @@ public class menuMus : MonoBehaviour {
 		// just above.
 		GameObject.Find (ResourceStringProvider.LookupString(12527)).transform.position = new Vector3 (0.5f, Mathf.Clamp (transform.position.y, 0.0f, (transform.Find (ResourceStringProvider.LookupString(15603)).localPosition.y + scrollMargin) * (-1)) * 0.1f + (-(visibleCount - hiddenOffset) * 0.25f + 0.62f), 0.0f);
 
-		if (Codec.ahn(ResourceStringProvider.LookupString(15314)) > 0) {
-			GameObject.Find (ResourceStringProvider.LookupString(12375)).guiText.text = String.Empty + Codec.ahn(ResourceStringProvider.LookupString(15314));
+		if (Codec.LoadInt(ResourceStringProvider.LookupString(15314)) > 0) {
+			GameObject.Find (ResourceStringProvider.LookupString(12375)).guiText.text = String.Empty + Codec.LoadInt(ResourceStringProvider.LookupString(15314));
 		}
 		reachability = Application.internetReachability.ToString ();
 
@@ -343,7 +346,7 @@ public class menuMus : MonoBehaviour {
 							// last row, the version is written and `RemoteSave.ahc` is called
 							// once. Otherwise scores are read from remote storage.
 							if (localSaveVersion == string.Empty || localSaveVersion != remoteSaveVersion) {
-								int bestScore = Codec.ahn (ResourceStringProvider.LookupString(15944) + songList.GetCell (i, 5) + scoreSuffix);
+								int bestScore = Codec.LoadInt (ResourceStringProvider.LookupString(15944) + songList.GetCell (i, 5) + scoreSuffix);
 
 								if (bestScore != 0) {
 									RemoteSave.agk (ResourceStringProvider.LookupString(15944) + songList.GetCell (i, 5) + scoreSuffix, bestScore);
@@ -357,7 +360,7 @@ public class menuMus : MonoBehaviour {
 									} else {
 										// A missing local version starts at "1" on both sides, so
 										// the next build takes the read-only branch.
-										Codec.ahk (ResourceStringProvider.LookupString(15091) + scoreSuffix, "1");
+										Codec.SetValue (ResourceStringProvider.LookupString(15091) + scoreSuffix, "1");
 										RemoteSave.agj(ResourceStringProvider.LookupString(15091) + scoreSuffix, "1");
 									}
 									RemoteSave.ahc();
@@ -388,7 +391,7 @@ public class menuMus : MonoBehaviour {
 								} else if (!FileHelper.FileExists (basePath + ResourceStringProvider.LookupString(14302) + packFolder + ResourceStringProvider.LookupString(12464))) {
 									isCustom = true;
 								} else {
-									musId = Codec.ahr (ResourceStringProvider.LookupString(15944) + songList.GetCell (i, 5) + ResourceStringProvider.LookupString(12454));
+									musId = Codec.StringToMD5Hash (ResourceStringProvider.LookupString(15944) + songList.GetCell (i, 5) + ResourceStringProvider.LookupString(12454));
 									
 									if (!FileHelper.FileExists (Application.persistentDataPath + ResourceStringProvider.LookupString(15803) + musId + ResourceStringProvider.LookupString(15780)) ) {
 										isCustom = true;
@@ -549,7 +552,7 @@ public class menuMus : MonoBehaviour {
 			// Past 6 unlocked, mode 0 is replaced by mode 1 and saved.
 			if (unlockedCount > 6 && listMode == 0) {
 				listMode = 1;
-				Codec.ahm(ResourceStringProvider.LookupString(12323), listMode);
+				Codec.SetValue(ResourceStringProvider.LookupString(12323), listMode);
 			}
 		}
 	} 
@@ -736,7 +739,7 @@ public class menuMus : MonoBehaviour {
 							// mode 2, a pack plus its following row are charged and unlocked
 							// together (`unlockStep` 2).
 							if (visibleCount < songList.GetRowCount()) {
-								int coins = Codec.ahn (ResourceStringProvider.LookupString(15314));
+								int coins = Codec.LoadInt (ResourceStringProvider.LookupString(15314));
 								int price = int.Parse (songList.GetCell (visibleCount, 3), numberFormat);
 								int unlockStep = 1;
 
@@ -752,10 +755,10 @@ public class menuMus : MonoBehaviour {
 									// The coin label is read back from storage, so it shows the
 									// saved amount.
 									unlockedCount = visibleCount + unlockStep;
-									Codec.ahm(ResourceStringProvider.LookupString(14567), unlockedCount);
-									Codec.ahm(ResourceStringProvider.LookupString(15314), coins - price);
+									Codec.SetValue(ResourceStringProvider.LookupString(14567), unlockedCount);
+									Codec.SetValue(ResourceStringProvider.LookupString(15314), coins - price);
 
-									GameObject.Find(ResourceStringProvider.LookupString(12375)).guiText.text = string.Empty + (Codec.ahn(ResourceStringProvider.LookupString(15314)));
+									GameObject.Find(ResourceStringProvider.LookupString(12375)).guiText.text = string.Empty + (Codec.LoadInt(ResourceStringProvider.LookupString(15314)));
 
 									StartCoroutine(reloadList());
 								} else {
@@ -930,15 +933,15 @@ public class menuMus : MonoBehaviour {
 					selectedSong = tappedIndex;
 					// Speed and acceleration are reset to 0 before a song is picked, so values
 					// from a previous pack don't carry over. `StartSong` may set them again.
-					Codec.aho (ResourceStringProvider.LookupString(15589), 0);
-					Codec.aho (ResourceStringProvider.LookupString(14281), 0);
+					Codec.SetValue (ResourceStringProvider.LookupString(15589), 0);
+					Codec.SetValue (ResourceStringProvider.LookupString(14281), 0);
 
-					int actualScoreInt = Codec.ahn (ResourceStringProvider.LookupString(15944) + selectedSong + scoreSuffix);
+					int actualScoreInt = Codec.LoadInt (ResourceStringProvider.LookupString(15944) + songList.GetCell (selectedSong, 5) + scoreSuffix);
 
 					// Before a song opens, its local best is pushed to remote storage if the two
 					// differ.
-					if (actualScoreInt != 0 && actualScoreInt != RemoteSave.agq (ResourceStringProvider.LookupString(15944) + selectedSong + scoreSuffix)) {
-						RemoteSave.agk (ResourceStringProvider.LookupString(15944) + selectedSong + scoreSuffix, actualScoreInt);
+					if (actualScoreInt != 0 && actualScoreInt != RemoteSave.agq (ResourceStringProvider.LookupString(15944) + songList.GetCell (selectedSong, 5) + scoreSuffix)) {
+						RemoteSave.agk (ResourceStringProvider.LookupString(15944) + songList.GetCell (selectedSong, 5) + scoreSuffix, actualScoreInt);
 						RemoteSave.ahc ();
 					}
 
@@ -1005,7 +1008,7 @@ public class menuMus : MonoBehaviour {
 						
 						listMode = 1;
 						RepositionList();
-						Codec.ahm(ResourceStringProvider.LookupString(12323), listMode);
+						Codec.SetValue(ResourceStringProvider.LookupString(12323), listMode);
 					}
 				}
 				
@@ -1021,7 +1024,7 @@ public class menuMus : MonoBehaviour {
 						
 						listMode = 2;
 						RepositionList();
-						Codec.ahm(ResourceStringProvider.LookupString(12323), listMode);
+						Codec.SetValue(ResourceStringProvider.LookupString(12323), listMode);
 					}
 				}
 			}
@@ -1036,7 +1039,7 @@ public class menuMus : MonoBehaviour {
 			// Mode 1 checks the base cached file, and mode 2 checks the pack's final file. If it
 			// is present, the song opens without a download.
 			if (mode == 1) {
-				musId = Codec.ahr (ResourceStringProvider.LookupString(15944) + songId);
+				musId = Codec.StringToMD5Hash (ResourceStringProvider.LookupString(15944) + songId);
 				
 				if (FileHelper.FileExists (Application.persistentDataPath + ResourceStringProvider.LookupString(15803) + musId + ResourceStringProvider.LookupString(15780))) {
 					ShowSongDetails ();
@@ -1046,7 +1049,7 @@ public class menuMus : MonoBehaviour {
 					StartCoroutine(getMusData(songId, mode));
 				}
 			} else if (mode == 2) {
-				musId = Codec.ahr (ResourceStringProvider.LookupString(15944) + songId + ResourceStringProvider.LookupString(11896));
+				musId = Codec.StringToMD5Hash (ResourceStringProvider.LookupString(15944) + songId + ResourceStringProvider.LookupString(11896));
 				
 				if (FileHelper.FileExists (Application.persistentDataPath + ResourceStringProvider.LookupString(15803) + musId + ResourceStringProvider.LookupString(15780))) {
 					StartSong(false, false);
@@ -1079,7 +1082,7 @@ public class menuMus : MonoBehaviour {
 		
 		inputBlockedUntil = Time.realtimeSinceStartup + 1.8f;
 		
-		Codec.ahm(ResourceStringProvider.LookupString(12323), mode);
+		Codec.SetValue(ResourceStringProvider.LookupString(12323), mode);
 
 		GameObject.Find(ResourceStringProvider.LookupString(12496)).GetComponent<Animator>().Play (ResourceStringProvider.LookupString (15561));
 		
@@ -1220,7 +1223,7 @@ public class menuMus : MonoBehaviour {
 			ShowDownloadError (2);
 			yield break;
 		}
-		string trackKey = Codec.ahr (ResourceStringProvider.LookupString(15944) + songId + ResourceStringProvider.LookupString(15827));
+		string trackKey = Codec.StringToMD5Hash (ResourceStringProvider.LookupString(15944) + songId + ResourceStringProvider.LookupString(15827));
 		string trackPath = Application.persistentDataPath + ResourceStringProvider.LookupString(15803) + trackKey + ResourceStringProvider.LookupString(15780);
 		FileHelper.WriteAllBytes (trackPath, trackDownload.bytes);
 		// The bar's preset steps are 0.05/0.10/0.15 for a single song, whose audio file then
@@ -1246,7 +1249,7 @@ public class menuMus : MonoBehaviour {
 			ShowDownloadError (2);
 			yield break;
 		}
-		string coverKey = Codec.ahr (ResourceStringProvider.LookupString(15944) + songId + ResourceStringProvider.LookupString(15603));
+		string coverKey = Codec.StringToMD5Hash (ResourceStringProvider.LookupString(15944) + songId + ResourceStringProvider.LookupString(15603));
 		string coverPath = Application.persistentDataPath + ResourceStringProvider.LookupString(15803) + coverKey + ResourceStringProvider.LookupString(15780);
 		FileHelper.WriteAllBytes (coverPath, coverDownload.bytes);
 		if (mode == 1) {
@@ -1270,7 +1273,7 @@ public class menuMus : MonoBehaviour {
 			ShowDownloadError (2);
 			yield break;
 		}
-		string chartKey = Codec.ahr (ResourceStringProvider.LookupString(15944) + songId + "c");
+		string chartKey = Codec.StringToMD5Hash (ResourceStringProvider.LookupString(15944) + songId + "c");
 		string chartPath = Application.persistentDataPath + ResourceStringProvider.LookupString(15803) + chartKey + ResourceStringProvider.LookupString(15780);
 		FileHelper.WriteAllBytes (chartPath, chartDownload.bytes);
 		if (mode == 1) {
@@ -1301,7 +1304,7 @@ public class menuMus : MonoBehaviour {
 				ShowDownloadError (2);
 				yield break;
 			}
-			string audioKey = Codec.ahr (ResourceStringProvider.LookupString(15944) + songId);
+			string audioKey = Codec.StringToMD5Hash (ResourceStringProvider.LookupString(15944) + songId);
 			string audioPath = Application.persistentDataPath + ResourceStringProvider.LookupString(15803) + audioKey + ResourceStringProvider.LookupString(15780);
 			FileHelper.WriteAllBytes (audioPath, audioDownload.bytes);
 			// `panelBusy` stays set until the details flow closes the panel.
@@ -1323,7 +1326,7 @@ public class menuMus : MonoBehaviour {
 				ShowDownloadError (2);
 				yield break;
 			}
-			string extraKey = Codec.ahr (ResourceStringProvider.LookupString(15944) + songId + ResourceStringProvider.LookupString(9358));
+			string extraKey = Codec.StringToMD5Hash (ResourceStringProvider.LookupString(15944) + songId + ResourceStringProvider.LookupString(9358));
 			string extraPath = Application.persistentDataPath + ResourceStringProvider.LookupString(15803) + extraKey + ResourceStringProvider.LookupString(15780);
 			FileHelper.WriteAllBytes (extraPath, extraDownload.bytes);
 			GameObject.Find(ResourceStringProvider.LookupString(12034)).transform.localScale = new Vector3(0.75f, 1f, 1f);
@@ -1343,7 +1346,7 @@ public class menuMus : MonoBehaviour {
 				ShowDownloadError (2);
 				yield break;
 			}
-			string extraTwoKey = Codec.ahr (ResourceStringProvider.LookupString(15944) + songId + ResourceStringProvider.LookupString(12454));
+			string extraTwoKey = Codec.StringToMD5Hash (ResourceStringProvider.LookupString(15944) + songId + ResourceStringProvider.LookupString(12454));
 			string extraTwoPath = Application.persistentDataPath + ResourceStringProvider.LookupString(15803) + extraTwoKey + ResourceStringProvider.LookupString(15780);
 			FileHelper.WriteAllBytes (extraTwoPath, extraTwoDownload.bytes);
 			GameObject.Find(ResourceStringProvider.LookupString(12034)).transform.localScale = new Vector3(0.9f, 1f, 1f);
@@ -1359,7 +1362,7 @@ public class menuMus : MonoBehaviour {
 				ShowDownloadError (1);
 				yield break;
 			}
-			string finalKey = Codec.ahr (ResourceStringProvider.LookupString(15944) + songId + ResourceStringProvider.LookupString(11896));
+			string finalKey = Codec.StringToMD5Hash (ResourceStringProvider.LookupString(15944) + songId + ResourceStringProvider.LookupString(11896));
 			string finalPath = Application.persistentDataPath + ResourceStringProvider.LookupString(15803) + finalKey + ResourceStringProvider.LookupString(15780);
 			FileHelper.WriteAllBytes (finalPath, finalDownload.bytes);
 
@@ -1409,12 +1412,12 @@ public class menuMus : MonoBehaviour {
 		string levelKeyName = ResourceStringProvider.LookupString(15615);
 		int levelValue = int.Parse(songList.GetCell(selectedSong, 6), numberFormat);
 		
-		Codec.ahm(songKeyName, songIdValue);
+		Codec.SetValue(songKeyName, songIdValue);
 		
-		Codec.ahm(typeKeyName, typeValue);
-		Codec.ahm(levelKeyName, levelValue);
-		Codec.aho (ResourceStringProvider.LookupString(15589), 0);
-		Codec.aho (ResourceStringProvider.LookupString(14281), 0);
+		Codec.SetValue(typeKeyName, typeValue);
+		Codec.SetValue(levelKeyName, levelValue);
+		Codec.SetValue (ResourceStringProvider.LookupString(15589), 0);
+		Codec.SetValue (ResourceStringProvider.LookupString(14281), 0);
 		
 		PlayerPrefs.SetString(ResourceStringProvider.LookupString(12623), songList.GetCell(selectedSong, 4));
 
@@ -1460,10 +1463,10 @@ public class menuMus : MonoBehaviour {
 			// With no difficulty file, or when asked to skip it, the first matching file is loaded
 			// with the default speed and acceleration.
 			if (!FileHelper.FileExists (basePath + ResourceStringProvider.LookupString(14302) + packFolder + ResourceStringProvider.LookupString(12464)) || skipDifficulty) {
-				Codec.ahk(ResourceStringProvider.LookupString(14294), packFolder + "/" + fPath);
+				Codec.SetValue(ResourceStringProvider.LookupString(14294), packFolder + "/" + fPath);
 
-				Codec.ahk (ResourceStringProvider.LookupString(11373), fPath);
-				Codec.ahk (ResourceStringProvider.LookupString(11345), packFolder);
+				Codec.SetValue (ResourceStringProvider.LookupString(11373), fPath);
+				Codec.SetValue (ResourceStringProvider.LookupString(11345), packFolder);
 				clFade.FadeToLevel(ResourceStringProvider.LookupString(13728));
 
 				return;
@@ -1499,16 +1502,16 @@ public class menuMus : MonoBehaviour {
 			if(dsfName != fPath && dsfName != String.Empty){
 				fPath = dsfName;
 			}
-			Codec.ahk(ResourceStringProvider.LookupString(14294), packFolder + "/" + fPath);
-			Codec.aho(ResourceStringProvider.LookupString(15589), dsfVel);
-			Codec.aho(ResourceStringProvider.LookupString(14281), dsfAcc);
+			Codec.SetValue(ResourceStringProvider.LookupString(14294), packFolder + "/" + fPath);
+			Codec.SetValue(ResourceStringProvider.LookupString(15589), dsfVel);
+			Codec.SetValue(ResourceStringProvider.LookupString(14281), dsfAcc);
 			
 			ShowSongDetails();
 		}
 	}
 	
 	private IEnumerator loadFotoMusCat(string objectName, string songId) {
-		string key = Codec.ahr (ResourceStringProvider.LookupString(9471) + songId);
+		string key = Codec.StringToMD5Hash (ResourceStringProvider.LookupString(9471) + songId);
 		string lgPath = Application.persistentDataPath + ResourceStringProvider.LookupString(9467) + key + ResourceStringProvider.LookupString(15780);
 		
 		if (FileHelper.FileExists (lgPath)) {
@@ -1596,11 +1599,11 @@ public class menuMus : MonoBehaviour {
 			currentRankKey = songKey;
 
 			string response = string.Empty;
-			string cacheFileName = Codec.ahr (ResourceStringProvider.LookupString(14415) + songKey);
+			string cacheFileName = Codec.StringToMD5Hash (ResourceStringProvider.LookupString(14415) + songKey);
 			string cacheDirectory = Application.persistentDataPath + ResourceStringProvider.LookupString(14412);
 
 			int localScore = RemoteSave.agq (ResourceStringProvider.LookupString(15944) + songKey + scoreSuffix);
-			int userScore = Codec.ahn (ResourceStringProvider.LookupString(14581));
+			int userScore = Codec.LoadInt (ResourceStringProvider.LookupString(14581));
 
 			// Every existing row is hidden and its photo reset before reloading. Rows that
 			// reappear get scale 0.85 again below, and the rest are destroyed.
@@ -1609,11 +1612,11 @@ public class menuMus : MonoBehaviour {
 				GameObject.Find(ResourceStringProvider.LookupString(9256) + q + ResourceStringProvider.LookupString(9232)).GetComponent<UnityEngine.UI.RawImage>().texture = rankFoto;
 			}
 
-			int playCount = GameStatus.nr (songKey);
+			int playCount = GameStatus.GetCacheAgeMinutes (songKey);
 			
-			// The cached leaderboard is used only while the count from `GameStatus.nr` is under
-			// 1440 and the caller did not force a refresh. Above 10, the refresh button is shown
-			// so the player can request fresh data.
+			// The cached leaderboard is used only while the count from
+			// `GameStatus.GetCacheAgeMinutes` is under 1440 and the caller did not force a refresh.
+			// Above 10, the refresh button is shown so the player can request fresh data.
 			if (playCount < 1440 && !forceRefresh && FileHelper.FileExists (cacheDirectory + cacheFileName + ResourceStringProvider.LookupString(15780))) {
 				response = FileHelper.ReadAllText (cacheDirectory + cacheFileName + ResourceStringProvider.LookupString(15780));
 
@@ -1625,7 +1628,7 @@ public class menuMus : MonoBehaviour {
 			// An empty response here means there was no usable cache, so the server is asked, with
 			// the player's score text as a field.
 			if (response == string.Empty) {
-				string scoreText = GameStatus.nm();
+				string scoreText = GameStatus.JoinFriendKeys();
 				
 				if (scoreText == string.Empty) {
 					scoreText = string.Empty + userScore;
@@ -1732,7 +1735,7 @@ public class menuMus : MonoBehaviour {
 
 							StartCoroutine(loadMusData(friendId, cacheDirectory, rowIndex, songKey));
 
-							GameObject.Find(ResourceStringProvider.LookupString(9256) + rowIndex + ResourceStringProvider.LookupString(9223)).GetComponent<UnityEngine.UI.Text>().text = GameStatus.no (friendId);
+							GameObject.Find(ResourceStringProvider.LookupString(9256) + rowIndex + ResourceStringProvider.LookupString(9223)).GetComponent<UnityEngine.UI.Text>().text = GameStatus.GetFriendValue (friendId);
 							GameObject.Find(ResourceStringProvider.LookupString(9256) + rowIndex + ResourceStringProvider.LookupString(9229)).GetComponent<UnityEngine.UI.Text>().text = entryScore;
 							
 							GameObject.Find(ResourceStringProvider.LookupString(9256) + rowIndex + ResourceStringProvider.LookupString(9332)).GetComponent<UnityEngine.UI.Text>().text = string.Empty + (rowIndex + 1);
@@ -1775,12 +1778,12 @@ public class menuMus : MonoBehaviour {
 		}
 
 		// A score is uploaded only when the local best beat a listed score. The last field is a
-		// `Codec.ahr` value over the other fields joined by the separator, so the field order must
-		// match the line below.
+		// `Codec.StringToMD5Hash` value over the other fields joined by the separator, so the field
+		// order must match the line below.
 		if (hasNewEntries) {
-			int scoreSnapshot 	= Codec.ahn (ResourceStringProvider.LookupString(14581));
-			string nameSnapshot 	= Codec.ahl (ResourceStringProvider.LookupString(14576));
-			int levelSnapshot	= Codec.ahn (ResourceStringProvider.LookupString(15944) + songKey + scoreSuffix);
+			int scoreSnapshot 	= Codec.LoadInt (ResourceStringProvider.LookupString(14581));
+			string nameSnapshot 	= Codec.LoadString (ResourceStringProvider.LookupString(14576));
+			int levelSnapshot	= Codec.LoadInt (ResourceStringProvider.LookupString(15944) + songKey + scoreSuffix);
 			
 			WWWForm uploadForm = new WWWForm();
 			
@@ -1794,7 +1797,7 @@ public class menuMus : MonoBehaviour {
 			uploadForm.AddField (ResourceStringProvider.LookupString(14555), unlockedCount);
 			// This joins the values in the same order as the fields added above: score, name,
 			// level, song, suffix, count.
-			uploadForm.AddField (ResourceStringProvider.LookupString(14389), Codec.ahr (scoreSnapshot + ResourceStringProvider.LookupString(14385) + nameSnapshot + ResourceStringProvider.LookupString(14385) + levelSnapshot + ResourceStringProvider.LookupString(14385) + songKey + ResourceStringProvider.LookupString(14385) + scoreSuffix + ResourceStringProvider.LookupString(14385) + unlockedCount));
+			uploadForm.AddField (ResourceStringProvider.LookupString(14389), Codec.StringToMD5Hash (scoreSnapshot + ResourceStringProvider.LookupString(14385) + nameSnapshot + ResourceStringProvider.LookupString(14385) + levelSnapshot + ResourceStringProvider.LookupString(14385) + songKey + ResourceStringProvider.LookupString(14385) + scoreSuffix + ResourceStringProvider.LookupString(14385) + unlockedCount));
 			
 			WWW uploadRequest = new WWW (serverUrl + ResourceStringProvider.LookupString(14399), uploadForm);	 
 			
@@ -1807,7 +1810,7 @@ public class menuMus : MonoBehaviour {
 	}
 	
 	private IEnumerator loadMusData(string friendIdFb, string cacheDirectory, int rowIndex, string songKey) {
-		if (GameStatus.nq (friendIdFb) == null){
+		if (GameStatus.GetCachedTexture (friendIdFb) == null){
 			WWW www = new WWW (serverUrl + ResourceStringProvider.LookupString(9339) + friendIdFb + ResourceStringProvider.LookupString(9300));
 			while (!www.isDone) {
 				yield return null;
@@ -1820,7 +1823,7 @@ public class menuMus : MonoBehaviour {
 			}
 
 			if (string.IsNullOrEmpty (www.error)) {
-				GameStatus.np(friendIdFb, www.texture);
+				GameStatus.CacheTexture(friendIdFb, www.texture);
 				
 				FileHelper.WriteAllBytes (cacheDirectory + friendIdFb + ResourceStringProvider.LookupString(9280), www.bytes);
 			} else {
@@ -1833,7 +1836,7 @@ public class menuMus : MonoBehaviour {
 					while (!wwwFile.isDone) {
 						yield return null;
 					}
-					GameStatus.np(friendIdFb, wwwFile.texture);
+					GameStatus.CacheTexture(friendIdFb, wwwFile.texture);
 				}
 			}
 		}
@@ -1842,7 +1845,7 @@ public class menuMus : MonoBehaviour {
 		// was downloading. The texture is applied only if the row still exists and the song still
 		// matches.
 		if (GameObject.Find (ResourceStringProvider.LookupString(9256) + rowIndex + ResourceStringProvider.LookupString(9232)) != null && songKey == currentRankKey) {
-			Texture ftx = GameStatus.nq(friendIdFb);
+			Texture ftx = GameStatus.GetCachedTexture(friendIdFb);
 			
 			// A friend with no cached texture gets the default photo, so a row never shows an
 			// empty image.
@@ -1858,9 +1861,9 @@ public class menuMus : MonoBehaviour {
 		// The scroll position is saved so `loadAppList` can restore it on return.
 		PlayerPrefs.SetFloat(ResourceStringProvider.LookupString(12771), transform.position.y);
 
-		Codec.ahm(ResourceStringProvider.LookupString(15462), int.Parse(songList.GetCell(selectedSong, 5), numberFormat));
-		Codec.ahm(ResourceStringProvider.LookupString(15471), int.Parse(songList.GetCell(selectedSong, 7), numberFormat));
-		Codec.ahm(ResourceStringProvider.LookupString(15615), int.Parse(songList.GetCell(selectedSong, 6), numberFormat));
+		Codec.SetValue(ResourceStringProvider.LookupString(15462), int.Parse(songList.GetCell(selectedSong, 5), numberFormat));
+		Codec.SetValue(ResourceStringProvider.LookupString(15471), int.Parse(songList.GetCell(selectedSong, 7), numberFormat));
+		Codec.SetValue(ResourceStringProvider.LookupString(15615), int.Parse(songList.GetCell(selectedSong, 6), numberFormat));
 
 		PlayerPrefs.SetString(ResourceStringProvider.LookupString(12623), songList.GetCell(selectedSong, 4));
 

@@ -9,7 +9,7 @@ public class musSincText : MonoBehaviour {
 	void Start () {
 	
 		int fase = 0;
-		int i = Codec.GetIntPref ("fase");
+		int i = Codec.LoadInt ("fase");
 		
 		while (i > 0) {
 			fase = i;
@@ -30,7 +30,7 @@ public class musSincText : MonoBehaviour {
 	public void ReloadImage(){
 	
 		int fase = 0;
-		int i = Codec.GetIntPref ("fase");
+		int i = Codec.LoadInt ("fase");
 		
 		while (i > 0) {
 			fase = i;
