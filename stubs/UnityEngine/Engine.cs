@@ -87,6 +87,7 @@ namespace UnityEngine
 			time += FrameTime;
 			foreach (MonoBehaviour m in Scripts().Where(m => !m.started).ToList())
 			{
+				if (!Runs(m) || m.started) continue;
 				m.started = true;
 				m.Call("Start");
 			}

@@ -169,6 +169,12 @@ namespace UnityEngine
 		public float length { get { return (float)samples / frequency; } }
 		public bool isReadyToPlay { get { return true; } }
 
+		/// <summary>A silent clip.</summary>
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool threeD, bool stream)
+		{
+			return new AudioClip { name = name, data = new float[lengthSamples * channels], channels = channels, frequency = frequency };
+		}
+
 		/// <summary>Interleaved samples from a frame offset; reading past the end wraps round.</summary>
 		public bool GetData(float[] target, int offsetSamples)
 		{

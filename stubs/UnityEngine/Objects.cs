@@ -35,6 +35,7 @@ namespace UnityEngine
 		{
 			GameObject source = original is Component c ? c.gameObject : (GameObject)original;
 			GameObject copy = source.Clone(null);
+			copy.name = source.name + "(Clone)";
 			copy.transform.position = position;
 			copy.transform.rotation = rotation;
 			Engine.AwakeTree(copy);
@@ -255,6 +256,13 @@ namespace UnityEngine
 	{
 		internal bool awoken;
 		internal bool started;
+
+		internal override Component CloneFor(GameObject owner)
+		{
+			MonoBehaviour m = (MonoBehaviour)base.CloneFor(owner);
+			m.awoken = m.started = false;
+			return m;
+		}
 
 		/// <summary>Runs the routine up to its first yield now, the rest in later frames.</summary>
 		public Coroutine StartCoroutine(IEnumerator routine)
