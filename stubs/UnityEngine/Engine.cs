@@ -45,6 +45,9 @@ namespace UnityEngine
 			Application.loadedLevelName = string.Empty;
 			PlayerPrefs.Load();
 			Random.source = new System.Random(0);
+			Screen.width = 1280;
+			Screen.height = 720;
+			SystemInfo.systemMemorySize = 1024;
 			Advertisements.Advertisement.Clear();
 			PathologicalGames.PoolManager.Pools.Clear();
 		}
