@@ -63,17 +63,19 @@ public sealed class Host
 	public void Frame()
 	{
 		float next = Time.realtimeSinceStartup + Engine.FrameTime;
-		bool touched = false;
+		bool touched = false, dump = false;
 		for (int i = 0; i < events.Count && events[i].Key <= next + 0.0001f; i++)
 		{
 			string[] e = events[i].Value;
 			bool touch = e[0] == "touch" || e[0] == "tap" || e[0] == "release";
 			if (touch && touched) continue;
 			touched |= touch;
+			dump |= e[0] == "dump";
 			events.RemoveAt(i--);
 			Apply(e);
 		}
 		Engine.Step();
+		if (dump) Dump();
 	}
 
 	private void Apply(string[] e)
@@ -93,7 +95,6 @@ public sealed class Host
 				Input.SetTouch(new Vector2(Number(e[1]), Number(e[2])), TouchPhase.Ended);
 				break;
 			case "dump":
-				Dump();
 				break;
 			case "quit":
 				quit = true;

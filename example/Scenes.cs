@@ -237,7 +237,7 @@ public static class Scenes
 		GameObject message = Obj("msgFinal");
 		Label(L(14490), "", message.transform);
 		game.msgFinal = Engine.AsAsset(message);
-		game.cinza = new Material();
+		game.cinza = new Material { name = "cinza" };
 		game.cinzaEsc = new Material();
 		game.notaCor = new Material[5];
 		for (int i = 0; i < 5; i++)

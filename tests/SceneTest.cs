@@ -24,6 +24,7 @@ public abstract class SceneTest : IDisposable
 		Engine.Output = Output.Add;
 		Scenes.Register();
 		Engine.Reset();
+		Application.systemLanguage = SystemLanguage.English;
 		inicio.QuitPromptOpen = inicio.SettingsOpen = false;
 		inicio.QuitAction = 0;
 		inicio.LanguageCode = "pt-BR";
