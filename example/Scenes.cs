@@ -28,6 +28,8 @@ public static class Scenes
 		return go;
 	}
 
+	private static Transform Find(string name) { return GameObject.Find(name).transform; }
+
 	private static void Objs(params int[] ids)
 	{
 		foreach (int id in ids) Obj(L(id));
@@ -182,9 +184,16 @@ public static class Scenes
 		menu.rankFoto = Picture();
 		Button(L(12414), 0.05f, 0.95f);
 		Button(L(12388), 0.15f, 0.95f);
-		Button(L(12496), 0.95f, 0.1f);
-		Button(L(12130), 0.3f, 0.05f);
-		Button(L(12117), 0.5f, 0.05f);
+		// The list shows and hides these by local position: (0, 0, 0) in place, (1, 0, 0) off screen.
+		GameObject unlock = Obj("unlock");
+		unlock.transform.position = new Vector3(0.95f, 0.1f, 0);
+		Button(L(12496), 0, 0, unlock.transform);
+		Obj(L(12487), unlock.transform);
+		GameObject chooser = Obj("modeChooser");
+		chooser.transform.position = new Vector3(0.4f, 0.05f, 0);
+		Obj(L(12351), chooser.transform);
+		Button(L(12130), -0.1f, 0, Find(L(12351)));
+		Button(L(12117), 0.1f, 0, Find(L(12351)));
 		Button(L(12157), 0.3f, 0.5f);
 		Button(L(11825), 0.7f, 0.5f);
 		Button(L(13663), 0.5f, 0.3f);
@@ -198,7 +207,7 @@ public static class Scenes
 		foreach (int id in new[] { 12556, 12657, 12647 }) Obj(L(id)).AddComponent<UnityEngine.UI.Button>();
 		Obj(L(9277)).AddComponent<RectTransform>().sizeDelta = new Vector2(250, 350);
 		Obj(L(9249)).AddComponent<RectTransform>().sizeDelta = new Vector2(250, 350);
-		Objs(12571, 13587, 11785, 9838, 12527, 12520, 12487, 12351, 12034, 12043, 12149, 9811, 9799, 15136, 13675, 11396, 11936, 11924, 11930, 12120, 12649);
+		Objs(12571, 13587, 11785, 9838, 12527, 12520, 12034, 12043, 12149, 9811, 9799, 15136, 13675, 11396, 11936, 11924, 11930, 12120, 12649);
 	}
 
 	/// <summary>A lane: its key, trail glow and particles, and its colour.</summary>

@@ -735,6 +735,9 @@ public class menuMus : MonoBehaviour {
 						
 						if (touchEnded && GameObject.Find(ResourceStringProvider.LookupString(12496)).guiTexture.HitTest(touchPos)) {
 							tapReleased = false;
+							// The press is cancelled, so the release can't buy again once the
+							// input block ends.
+							touchStart = new Vector3 (1000, 1000, 0);
 							// When unlocking, the price is taken from the first locked row. In
 							// mode 2, a pack plus its following row are charged and unlocked
 							// together (`unlockStep` 2).

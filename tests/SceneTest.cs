@@ -23,6 +23,18 @@ public abstract class SceneTest : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_WEB", null);
 		Engine.Output = Output.Add;
 		Scenes.Register();
+		NewStart();
+	}
+
+	/// <summary>The app quits, saving its prefs, and starts again.</summary>
+	protected void Restart()
+	{
+		PlayerPrefs.Save();
+		NewStart();
+	}
+
+	private static void NewStart()
+	{
 		Engine.Reset();
 		Application.systemLanguage = SystemLanguage.English;
 		inicio.QuitPromptOpen = inicio.SettingsOpen = false;
