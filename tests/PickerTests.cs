@@ -1,0 +1,59 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The waveform range picker and the lyrics image.</summary>
+public class PickerTests : SceneTest
+{
+	private string Image(string name, int width, int height)
+	{
+		string path = Path.Combine(Directory.CreateDirectory(Data).FullName, Codec.StringToMD5Hash(name) + ".chi");
+		File.WriteAllBytes(path, new Texture2D(width, height).EncodeToPNG());
+		return path;
+	}
+
+	[Fact]
+	public void LyricsImageOfTheSavedPhaseBecomesTheTexture()
+	{
+		PlayerPrefs.SetInt("fase", 2);
+		Image("letra2.png", 5, 3);
+		Image("letra2.jpg", 7, 2);
+		Run(L(13728), 0.1f);
+		GUITexture lyrics = Find("System").guiTexture;
+		Assert.Equal(new[] { 5, 3 }, new[] { lyrics.texture.width, lyrics.texture.height });
+		Find("System").GetComponent<musSincText>().ReloadImage();
+		Assert.Equal(new[] { 7, 2 }, new[] { lyrics.texture.width, lyrics.texture.height });
+	}
+
+	[Fact]
+	public void WithoutAPhaseNoImageIsRead()
+	{
+		Image("letra0.png", 5, 3);
+		Run(L(13728), 0.1f);
+		Assert.Null(Find("System").guiTexture.texture);
+	}
+
+	[Fact]
+	public void LoadThatNeverFinishedShowsTheUpgradePanelWhoseArrowLoadsTheTrack()
+	{
+		Run(L(13728), 0.5f);
+		Assert.Equal(1, PlayerPrefs.GetInt("faceFB"));
+		Assert.Contains("[www] GET " + L(15796) + Data + "/Android/data/syvilia.alphabeatbox.bright/files/", Output);
+		Assert.Contains(Output, l => l.StartsWith("[exception] FileNotFoundException"));
+		Restart();
+		SystemInfo.systemMemorySize = 512;
+		Output.Clear();
+		Run(L(13728), 0.5f);
+		Assert.Equal("Carregando", Text("tex_loading"));
+		Assert.EndsWith(" | Memoria: 512MB", Text("AnyInt"));
+		Assert.StartsWith("Você gosta do nosso jogo?", Text("tex_compreAgora"));
+		Assert.Equal(0f, Find("QuadNavFull").transform.position.x);
+		Assert.DoesNotContain(Output, l => l.StartsWith("[www]"));
+		RunOn(2, "1 tap rsArrowSeta");
+		Assert.Equal(string.Empty, Text("AnyInt"));
+		Assert.Equal(1f, Find("QuadNavFull").transform.position.x);
+		Assert.Equal("fadeAg", Find("rsArrowSeta").GetComponent<Animator>().state);
+		Assert.Contains(Output, l => l.StartsWith("[www] GET " + L(15796)));
+		Assert.Equal("Gerando Visualização", Text("tex_loading"));
+	}
+}
