@@ -86,7 +86,6 @@ namespace PathologicalGames
 public class FBResult
 {
 	public string Error;
-	public string Text = string.Empty;
 }
 
 public delegate void FacebookDelegate(FBResult result);

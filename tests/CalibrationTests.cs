@@ -66,10 +66,11 @@ public class CalibrationTests : SceneTest
 	[Fact]
 	public void TwentyTapsAreTooFewAndASecondTapInASlotIsDropped()
 	{
+		PlayerPrefs.SetInt("latencia", 7);
 		TapAfterClicks(k => k == 0 ? new[] { 0.25f, 0.45f } : k < 20 ? new[] { 0.25f } : new float[0]);
 		Assert.Contains("[log] Sobrescreveu batida", Output);
 		Assert.Equal(NoDelay, Text(L(5949)));
-		Assert.False(PlayerPrefs.HasKey("latencia"));
+		Assert.Equal(7, PlayerPrefs.GetInt("latencia"));
 	}
 
 	[Fact]

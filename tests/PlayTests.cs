@@ -19,6 +19,8 @@ public class PlayTests : SceneTest
 		return new[] { At(sceneTime, "key " + Keys[lane] + " down"), At(sceneTime + hold, "key " + Keys[lane] + " up") };
 	}
 
+	private GameController Play(int song, float until, params string[] script) { return Play(song, until, (IEnumerable<string>)script); }
+
 	private GameController Play(int song, float until, IEnumerable<string> script)
 	{
 		Codec.SetValue(L(15462), song);
@@ -77,6 +79,13 @@ public class PlayTests : SceneTest
 	}
 
 	[Fact]
+	public void TouchInTheLowerHalfPressesTheLaneUnderIt()
+	{
+		GameController game = Play(1, 6.2f, "4.68 touch 200 100 began", "4.78 touch 200 100 ended", "5.68 touch 640 500 began", "5.78 touch 640 500 ended");
+		Assert.Equal(new[] { 1, 1, 0 }, new[] { Count(game, "acertos"), Count(game, "notasPerdidas"), Count(game, "marcaErrada") });
+	}
+
+	[Fact]
 	public void HeldTrailScoresUntilReleased()
 	{
 		Chart chart = new GameObject("chart").AddComponent<Chart>();
@@ -117,6 +126,8 @@ public class PlayTests : SceneTest
 		RunOn(9.5f);
 		Assert.False(GameController.isPaused);
 		Assert.True(Script<Musica>().GetDisplayTime() > paused + 0.5f);
+		RunOn(13, "10 tap " + L(15618), "11 tap " + L(15408));
+		Assert.Contains("[load] " + L(15155), Output);
 	}
 
 	[Fact]

@@ -16,16 +16,15 @@ namespace UnityEngine
 		public static float realtimeSinceStartup { get { return Engine.time; } }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Stationary, Ended }
 
-	public enum KeyCode { None, Escape, Space, Return }
+	public enum KeyCode { Escape }
 
 	public struct Touch
 	{
 		public Vector2 position;
 		public Vector2 deltaPosition;
 		public TouchPhase phase;
-		public int fingerId;
 	}
 
 	/// <summary>One finger and named keys, set by the host before a frame.</summary>
@@ -41,7 +40,6 @@ namespace UnityEngine
 		public static bool GetKeyDown(string name) { return down.Contains(name.ToLowerInvariant()); }
 		public static bool GetKeyDown(KeyCode key) { return GetKeyDown(key.ToString()); }
 		public static bool GetKeyUp(string name) { return up.Contains(name.ToLowerInvariant()); }
-		public static bool GetKey(string name) { return held.Contains(name.ToLowerInvariant()); }
 
 		public static void SetKey(string name, bool pressed)
 		{
@@ -63,7 +61,7 @@ namespace UnityEngine
 			up.Clear();
 			if (!touch.HasValue) return;
 			Touch t = touch.Value;
-			if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) { touch = null; return; }
+			if (t.phase == TouchPhase.Ended) { touch = null; return; }
 			t.phase = TouchPhase.Stationary;
 			t.deltaPosition = new Vector2(0, 0);
 			touch = t;
@@ -79,9 +77,9 @@ namespace UnityEngine
 	}
 
 	public enum RuntimePlatform { WindowsEditor, Android }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 	public enum SystemLanguage { English, Portuguese, Spanish, Unknown }
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
+	public enum ScreenOrientation { Portrait, LandscapeLeft, LandscapeRight, AutoRotation }
 
 	public static class Application
 	{
@@ -155,7 +153,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { values[key] = value; }
 		public static void SetFloat(string key, float value) { values[key] = value; }
 		public static void SetString(string key, string value) { values[key] = value; }
-		public static bool HasKey(string key) { return values.ContainsKey(key); }
 
 		public static void Save()
 		{
@@ -179,7 +176,7 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Engine.Output("[log] " + message); }
-		public static void LogException(Exception e) { Engine.Output("[exception] " + e.GetType().Name + ": " + e.Message + " at " + FirstFrame(e)); }
+		public static void LogException(Exception e) { Engine.Output("[exception] " + e.GetType().Name + ": " + e.Message + " " + FirstFrame(e)); }
 
 		private static string FirstFrame(Exception e)
 		{

@@ -119,11 +119,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static void Run(float seconds)
-		{
-			for (int i = 0; i < Mathf.Round(seconds / FrameTime) && !QuitRequested; i++) Step();
-		}
-
 		private static List<MonoBehaviour> Scripts()
 		{
 			return Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(m => m.enabled && !m.destroyed && m.awoken).ToList();

@@ -10,7 +10,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public enum AudioType { UNKNOWN, MPEG, WAV }
+	public enum AudioType { MPEG, WAV }
 
 	public sealed class WWWForm
 	{
@@ -21,7 +21,7 @@ namespace UnityEngine
 
 	public sealed class WWW
 	{
-		public string url { get; private set; }
+		private readonly string url;
 		public byte[] bytes { get; private set; } = new byte[0];
 		public string error { get; private set; }
 		public bool isDone { get { return true; } }
@@ -85,7 +85,6 @@ namespace UnityEngine
 		}
 
 		public void SetPixels(Color[] colors, int miplevel) { Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length)); }
-		public Color GetPixel(int x, int y) { return pixels[y * width + x]; }
 		public void Apply() { }
 
 		/// <summary>An 8-bit RGBA PNG, rows from the top as the format wants.</summary>
@@ -152,7 +151,6 @@ namespace UnityEngine
 		public Material() { }
 		public Material(Material source) { name = source.name; color = source.color; textures = new Dictionary<string, Texture>(source.textures); }
 		public void SetTexture(string property, Texture texture) { textures[property] = texture; }
-		public Texture GetTexture(string property) { Texture t; return textures.TryGetValue(property, out t) ? t : null; }
 	}
 
 	public sealed class TextAsset : Object
