@@ -18,6 +18,7 @@ public class TitleTests : SceneTest
 		Assert.Equal("es", PlayerPrefs.GetString("Language"));
 		Assert.Equal("ATRÁS", Text("sairNao/nomeBotao"));
 		Assert.Contains("[android] setSystemUiVisibility(5894)", Output);
+		Assert.True(UnityEngine.Advertisements.Advertisement.IsReady());
 	}
 
 	[Fact]
