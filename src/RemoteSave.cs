@@ -26,7 +26,7 @@ public static class RemoteSave
 				values = new Dictionary<string, string>();
 				if (FileHelper.FileExists(loadedFrom))
 				{
-					foreach (string line in File.ReadAllLines(loadedFrom))
+					foreach (string line in FileHelper.ReadAllText(loadedFrom).Split('\n'))
 					{
 						int tab = line.IndexOf('\t');
 						if (tab > 0) values[line.Substring(0, tab)] = line.Substring(tab + 1);
@@ -73,6 +73,6 @@ public static class RemoteSave
 		{
 			lines.Add(kv.Key + "\t" + kv.Value);
 		}
-		File.WriteAllLines(FilePath, lines);
+		FileHelper.WriteAllText(FilePath, string.Join("\n", lines.ToArray()));
 	}
 }
