@@ -90,7 +90,7 @@ namespace UnityEngine
 			time += FrameTime;
 			foreach (MonoBehaviour m in Scripts().Where(m => !m.started).ToList())
 			{
-				if (!Runs(m) || m.started) continue;
+				if (!Runs(m)) continue;
 				m.started = true;
 				m.Call("Start");
 			}
