@@ -66,7 +66,7 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 	
 	void Start () {
 		
-		idioma = PlayerPrefs.GetString("idioma");
+		idioma = PlayerPrefs.GetString("Language");
 		
 		setTextForMen(idioma);
 		

@@ -20,11 +20,11 @@ public class botao : MonoBehaviour {
 		
 		nomeBotao.text = nome;
 		
-		// The label follows "idioma": "ES" or "EN" pick the translation, and any other value keeps
+		// The label follows "Language": "es" or "en" pick the translation, and any other value keeps
 		// nome.
-		if (PlayerPrefs.GetString ("idioma") == "ES") {
+		if (PlayerPrefs.GetString ("Language") == "es") {
 			nomeBotao.text = nomeES;
-		} else if (PlayerPrefs.GetString ("idioma") == "EN") {
+		} else if (PlayerPrefs.GetString ("Language") == "en") {
 			nomeBotao.text = nomeEN;
 		}
 		

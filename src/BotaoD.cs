@@ -21,9 +21,9 @@ public class botaoD : MonoBehaviour {
 	void Start () {
 		nomeBotao.text = nome;
 		
-		if (PlayerPrefs.GetString ("idioma") == "ES") {
+		if (PlayerPrefs.GetString ("Language") == "es") {
 			nomeBotao.text = nomeES;
-		} else if (PlayerPrefs.GetString ("idioma") == "EN") {
+		} else if (PlayerPrefs.GetString ("Language") == "en") {
 			nomeBotao.text = nomeEN;
 		}
 		
