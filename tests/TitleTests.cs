@@ -35,12 +35,14 @@ public class TitleTests : SceneTest
 	[Fact]
 	public void SettingsPanelRelabelsSavesLanguageAndCloses()
 	{
-		Run("menuPrincipal", 4, "1 tap botaoNao", "2 tap botEN", "3 tap botaoVoltar");
-		Assert.Equal("en", PlayerPrefs.GetString("Language"));
-		Assert.Equal("START", Text("botaoPlay/nomeBotao"));
+		Run("menuPrincipal", 4, "1 tap botaoNao", "2 tap botES", "3 tap botaoVoltar");
+		Assert.Equal("es", PlayerPrefs.GetString("Language"));
 		Assert.False(inicio.SettingsOpen);
 		Assert.Equal(10, Find("Panel").transform.position.x);
 		Assert.Equal("botoesIdiomaHide", Find("botoesIdioma").GetComponent<Animator>().state);
+		Restart();
+		Run("menuPrincipal", 0.5f);
+		Assert.Equal("INICIO", Text("botaoPlay/nomeBotao"));
 	}
 
 	[Fact]
@@ -71,6 +73,7 @@ public class TitleTests : SceneTest
 	{
 		StartWithServedVersion("44");
 		Assert.True(inicio.QuitPromptOpen);
+		Assert.Equal("Update! Please, buy the new version on Play Store.", Text("sairMsg"));
 		Assert.Equal(1, inicio.QuitAction);
 		RunOn(3, "2 tap sairSim");
 		Assert.Contains(Output, l => l.StartsWith("[url] "));
@@ -90,6 +93,7 @@ public class TitleTests : SceneTest
 	public void PlayButtonTapLoadsDifficultyAndSlidingOffCancels()
 	{
 		Run("menuPrincipal", 0.5f);
+		Assert.Equal("START", Text("botaoPlay/nomeBotao"));
 		Vector3 at = Host.ScreenPoint(Find("botaoPlay"));
 		string x = at.x.ToString(System.Globalization.CultureInfo.InvariantCulture), y = at.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		RunOn(3, "1 touch " + x + " " + y + " began", "1.1 touch 10 10 moved", "1.2 touch 10 10 ended");
@@ -97,6 +101,7 @@ public class TitleTests : SceneTest
 		Assert.Equal("botao_anim", Find("botaoPlay").GetComponent<Animator>().state);
 		RunOn(5, "3 tap botaoPlay");
 		Assert.Contains("[load] inicio_scr", Output);
+		Assert.Equal(new[] { "EASY", "MEDIUM", "HARD" }, new[] { "botaoFacil", "botaoMedio", "botaoDificil" }.Select(b => Text(b + "/nomeBotao")));
 	}
 
 	[Fact]

@@ -22,10 +22,14 @@ namespace UnityEngine
 	public sealed class WWW
 	{
 		private readonly string url;
-		public byte[] bytes { get; private set; } = new byte[0];
-		public string error { get; private set; }
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
+		private readonly float doneAfter = -1;
+		private byte[] data = new byte[0];
+		private string failure;
+		/// <summary>A file:// read is done at once; a web request only from the next frame, as in Unity.</summary>
+		public bool isDone { get { return Engine.time > doneAfter; } }
+		public byte[] bytes { get { return isDone ? data : new byte[0]; } }
+		public string error { get { return isDone ? failure : null; } }
+		public float progress { get { return isDone ? 1f : 0f; } }
 		public int bytesDownloaded { get { return bytes.Length; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes); } }
 		public Texture2D texture { get { return Texture2D.FromBytes(bytes); } }
@@ -40,15 +44,16 @@ namespace UnityEngine
 			if (url.StartsWith("file://")) path = url.Substring(7);
 			else if (url.StartsWith("http://") || url.StartsWith("https://"))
 			{
+				doneAfter = Engine.time;
 				string web = Environment.GetEnvironmentVariable("UNITY_WEB");
-				if (string.IsNullOrEmpty(web)) { error = "Could not resolve host: no network"; return; }
+				if (string.IsNullOrEmpty(web)) { failure = "Could not resolve host: no network"; return; }
 				string rest = url.Substring(url.IndexOf("//") + 2).Split('?')[0];
 				path = Path.Combine(Path.GetFullPath(web), rest);
-				if (!File.Exists(path)) { error = "404 Not Found"; return; }
+				if (!File.Exists(path)) { failure = "404 Not Found"; return; }
 			}
-			else { error = "<url> malformed"; return; }
-			try { bytes = File.ReadAllBytes(path); }
-			catch (Exception e) { error = "Couldn't open file " + path + ": " + e.Message; }
+			else { failure = "<url> malformed"; return; }
+			try { data = File.ReadAllBytes(path); }
+			catch (Exception e) { failure = "Couldn't open file " + path + ": " + e.Message; }
 		}
 
 		public AudioClip GetAudioClip(bool threeD, bool stream, AudioType type) { return error == null ? AudioClip.Decode(bytes, type, url) : null; }
