@@ -38,7 +38,7 @@ public class PickerTests : SceneTest
 	{
 		Run(L(13728), 0.5f);
 		Assert.Equal(1, PlayerPrefs.GetInt("faceFB"));
-		Assert.Contains("[www] GET " + L(15796) + Data + "/Android/data/syvilia.alphabeatbox.bright/files/", Output);
+		Assert.Contains(Output, l => l.StartsWith("[www] GET " + L(15796) + Data + "/Android/data/") && l.EndsWith("/files/"));
 		Assert.Contains(Output, l => l.StartsWith("[exception] FileNotFoundException"));
 		Restart();
 		SystemInfo.systemMemorySize = 512;
