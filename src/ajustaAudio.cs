@@ -200,7 +200,7 @@ public class ajustaAudio : MonoBehaviour {
 								numeroDeBatidas++;
 							} else {
 								
-								tempoDelay[i] = 0;
+								tempoDelay[i] = float.NaN;
 								
 							}
 						}
@@ -209,7 +209,7 @@ public class ajustaAudio : MonoBehaviour {
 						if(numeroDeBatidas > 20){
 							// For each delay, count the other delays within 0.05 s of it and sum
 							// them; the delay with the most neighbours defines the cluster used.
-							// Unpaired slots hold 0, so they can cluster with each other as well.
+							// Unpaired slots hold NaN, which is never within 0.05 s of any delay.
 							for(int cB = 0; cB < 39; cB++){
 								for(int eB = 0; eB < 39; eB++){				
 									if(cB != eB){						

@@ -78,6 +78,11 @@ public class CalibrationTests : SceneTest
 	{
 		TapAfterClicks(k => new[] { 0.05f + 0.06f * (k % 9) });
 		Assert.Equal(NoDelay, Text(L(5949)));
+		// Seventeen missed clicks leave unpaired slots, which must not form a cluster of their own.
+		Engine.Reset();
+		TapAfterClicks(k => k < 22 ? new[] { 0.05f + 0.06f * (k % 9) } : new float[0]);
+		Assert.Equal(NoDelay, Text(L(5949)));
+		Assert.Equal(0, PlayerPrefs.GetInt("latencia"));
 	}
 
 	[Fact]
