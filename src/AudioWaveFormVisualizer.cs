@@ -590,7 +590,7 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 								Codec.SetValue("customDuracaoRange", posInicio);
 								Codec.SetValue("customDuracaoRange_Pos2", posFim);
 								// The keys match those read back in PlotAudioDataPreview.
-								string cash166 = "tempInicio=" + posInicio + ";" + "tempFinal=" + posFim + ";" + "duracaoMusSinc=" + Codec.LoadString(ResourceStringProvider.LookupString(11373));
+								string cash166 = "tempInicio=" + posInicio.ToString(numberFormat) + ";" + "tempFinal=" + posFim.ToString(numberFormat) + ";" + "duracaoMusSinc=" + Codec.LoadString(ResourceStringProvider.LookupString(11373));
 								
 								FileHelper.WriteAllText(superPath + "/Android/data/syvilia.alphabeatbox.bright/files/" + Codec.LoadString(ResourceStringProvider.LookupString(11345)) + ResourceStringProvider.LookupString(12464), cash166);
 								fadeScript.FadeToLevel("bandTempe");

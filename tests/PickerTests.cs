@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -31,6 +33,27 @@ public class PickerTests : SceneTest
 		Image("letra0.png", 5, 3);
 		Run(L(13728), 0.1f);
 		Assert.Null(Find("System").guiTexture.texture);
+	}
+
+	[Fact]
+	public void ChosenRangeIsSavedWithAPointOnAPortugueseDevice()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("pt-BR");
+		try
+		{
+			Run(L(13728), 1.5f, "1 tap btnConfirmRangeData");
+			string request = "[www] GET " + L(15796);
+			string files = Directory.CreateDirectory(Output.First(l => l.StartsWith(request)).Substring(request.Length)).FullName;
+			RunOn(13, "2 touch 100 50 began", "2.1 touch 200 50 moved", "2.2 touch 200 50 ended", "6 tap confirmNavDone",
+				"7 touch 100 50 began", "7.1 touch 300 50 moved", "7.2 touch 300 50 ended", "11 tap confirmNavDone");
+			Assert.Equal("tempInicio=-6.75;tempFinal=1.500001;duracaoMusSinc=", File.ReadAllText(Path.Combine(files, L(12464))));
+			Assert.Contains("[load] bandTempe", Output);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Fact]
