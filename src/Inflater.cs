@@ -116,7 +116,7 @@ internal sealed class Inflater
 				if (this.storedRemaining > 0)
 				{
 					int num = Math.Min(count, this.storedRemaining);
-					this.bitReader.ReadRaw(buffer, offset, num);
+					num = this.bitReader.ReadRaw(buffer, offset, num);
 					// Stored bytes also go into the history window, so later matches can refer
 					// back into them.
 					this.window.WriteBytes(buffer, offset, num);
@@ -425,10 +425,11 @@ internal sealed class Inflater
 		/// Reads bytes straight from the stream, so it must only be called while aligned to a byte
 		/// with no bits buffered.
 		/// </summary>
-		internal void ReadRaw(byte[] target, int offset, int count)
+		internal int ReadRaw(byte[] target, int offset, int count)
 		{
 			int num = this.stream.Read(target, offset, count);
 			this.bitPosition += (long)(num << 3);
+			return num;
 		}
 
 		private uint buffer;
@@ -467,11 +468,11 @@ internal sealed class Inflater
 		internal void WriteBytes(byte[] source, int offset, int count)
 		{
 			this.totalWritten += (long)count;
-			// When a write fills the whole window, only the first size bytes are kept and position
+			// When a write fills the whole window, only the last size bytes are kept and position
 			// goes back to 0.
 			if (count >= this.size)
 			{
-				Array.Copy(source, offset, this.data, 0, this.size);
+				Array.Copy(source, offset + count - this.size, this.data, 0, this.size);
 				this.position = 0;
 				return;
 			}
