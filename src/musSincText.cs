@@ -21,7 +21,9 @@ public class musSincText : MonoBehaviour {
 		
 			string hash = Codec.StringToMD5Hash ("letra" + fase + ".png");
 			WWW www = new WWW ("file://" + Application.persistentDataPath + "/" + hash + ".chi");	
-				
+			// The texture is a placeholder until the read is done.
+			while (!www.isDone) {
+			}
 			guiTexture.texture = www.texture;
 		}
 		
@@ -40,9 +42,11 @@ public class musSincText : MonoBehaviour {
 			
 		if (fase > 0) {
 			
-			string hash = Codec.StringToMD5Hash ("letra" + fase + ".jpg");
+			string hash = Codec.StringToMD5Hash ("letra" + fase + ".png");
 			WWW www = new WWW ("file://" + Application.persistentDataPath + "/" + hash + ".chi");	
-				
+			// The texture is a placeholder until the read is done.
+			while (!www.isDone) {
+			}
 			guiTexture.texture = www.texture;
 		
 		}

@@ -19,10 +19,11 @@ public class PickerTests : SceneTest
 	{
 		PlayerPrefs.SetInt("fase", 2);
 		Image("letra2.png", 5, 3);
-		Image("letra2.jpg", 7, 2);
+		Image("letra2.jpg", 9, 9);
 		Run(L(13728), 0.1f);
 		GUITexture lyrics = Find("System").guiTexture;
 		Assert.Equal(new[] { 5, 3 }, new[] { lyrics.texture.width, lyrics.texture.height });
+		Image("letra2.png", 7, 2);
 		Find("System").GetComponent<musSincText>().ReloadImage();
 		Assert.Equal(new[] { 7, 2 }, new[] { lyrics.texture.width, lyrics.texture.height });
 	}
