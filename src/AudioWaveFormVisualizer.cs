@@ -191,8 +191,8 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 		
 		yield return music;
 		
-		// The clip is always decoded as MPEG, whatever the file holds.
-		audio.clip = music.GetAudioClip(false, false, AudioType.MPEG);
+		// The player's tracks are MPEG; image generation loads a test WAV.
+		audio.clip = music.GetAudioClip(false, false, geraImg ? AudioType.WAV : AudioType.MPEG);
 		
 		string cash166 = "Gerando Visualização";
 		if(idioma == "en") {
@@ -394,9 +394,9 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 			else {
 				tmpPosChanger2 = 0;
 				
-				// GetData takes its offset in per-channel frames, so halving maps an interleaved
-				// position to a frame for two channels.
-				clip.GetData(samples, areaPosicoes[curChunk] / 2);
+				// GetData takes its offset in per-channel frames, so dividing by the channel count
+				// maps an interleaved position to a frame.
+				clip.GetData(samples, areaPosicoes[curChunk] / clip.channels);
 			}
 			
 			/* Processing the real "wave form" for each pixel in the graph */
@@ -427,11 +427,11 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 					
 					if(sample > 0 && sample < plot_size && !achouFim) {
 						
-						// Counts consecutive values below 0.01. Once the count passes
+						// Counts consecutive values within 0.01 of zero. Once the count passes
 						// estabilizaValor, every later sample is drawn flat, which hides the
 						// trailing silence.
 						if(sample > plot_size - estabilizaValor2) {
-							if(samples[sample - areaPosicoes[curChunk] + tmpPosChanger2] < 0.01f ) {
+							if(Mathf.Abs(samples[sample - areaPosicoes[curChunk] + tmpPosChanger2]) < 0.01f ) {
 								estabiliza++;
 								if(estabiliza > estabilizaValor) achouFim = true;
 							}
