@@ -58,8 +58,12 @@ public class AdBanner
 		OSversion = SystemInfo.operatingSystem;
 				
 		OSpos = OSversion.IndexOf("API-");
-		// Takes the two characters after "API-", e.g. "API-19" gives 19.
-		androidSdk = int.Parse(OSversion.Substring(OSpos + 4,2).ToString());
+		// Takes the two characters after "API-", e.g. "API-19" gives 19. Without "API-" (off
+		// Android) it stays 0.
+		if (OSpos >= 0)
+		{
+			androidSdk = int.Parse(OSversion.Substring(OSpos + 4,2).ToString());
+		}
 		
 		immersive = stickyImmersive;
 		

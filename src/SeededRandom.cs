@@ -18,6 +18,6 @@ return seed;
 public int NextInRange(int min, int max)
 {
 // max must differ from min, or the modulo divides by zero.
-return Math.Abs(min + Next() % (max - min));
+return min + Math.Abs(Next() % (max - min));
 }
 }
