@@ -196,11 +196,13 @@ public class inicio : MonoBehaviour {
 			{
 				PlayerPrefs.SetString("Language", "es");
 				LanguageCode = "es";
+				GameObject.Find("Botoes").transform.localPosition = new Vector3(0.83f,0.647f,1.21f);
 			}
 			else
 			{
 				PlayerPrefs.SetString("Language", "en");
 				LanguageCode = "en";
+				GameObject.Find("Botoes").transform.localPosition = new Vector3(0.63f,0.647f,1.21f);
 			}
 			IdiomaAtual(LanguageCode);
 		}
@@ -393,6 +395,10 @@ public class inicio : MonoBehaviour {
 						if(LanguageCode == "pt-BR")
 						{
 							GameObject.Find("sairNao/nomeBotao").guiText.text = "VOLTAR";
+						}
+						else if(LanguageCode == "es")
+						{
+							GameObject.Find("sairNao/nomeBotao").guiText.text = "ATRÁS";
 						}
 						else
 						{

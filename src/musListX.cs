@@ -51,6 +51,7 @@ public class musListX : MonoBehaviour {
 				break;
 			}
 			PlayerPrefs.SetInt ("maxmSL", lastUpdateM);
+			maxmSL = lastUpdateM;
 			
 			WWW numUpdt = new WWW (site + "musv1.php");
 			
