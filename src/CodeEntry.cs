@@ -1,6 +1,6 @@
 /// <summary>
-/// Bit length and code value for one symbol. Callers fill in Code before the bk helpers process the
-/// array.
+/// Bit length and code value for one symbol. Callers fill in Code before the InflaterTables helpers
+/// process the array.
 /// </summary>
 internal struct CodeEntry
 {

@@ -14,11 +14,11 @@ internal sealed class Inflater
 	public static void CopyStream(Stream input, Stream output)
 	{
 		byte[] buf = new byte[4096];
-		Inflater.InflateDecoder decoder = new Inflater.InflateDecoder(input);
-		int num;
-		while ((num = decoder.Read(buf, 0, buf.Length)) > 0)
+		InflateDecoder decoder = new InflateDecoder(input);
+		int read;
+		while ((read = decoder.Read(buf, 0, buf.Length)) > 0)
 		{
-			output.Write(buf, 0, num);
+			output.Write(buf, 0, read);
 		}
 	}
 
@@ -26,7 +26,7 @@ internal sealed class Inflater
 	{
 		public InflateDecoder(Stream input)
 		{
-			this.bitReader = new Inflater.BitReader(input);
+			this.bitReader = new BitReader(input);
 		}
 
 		/// <summary>
@@ -52,10 +52,10 @@ internal sealed class Inflater
 				{
 					break;
 				}
-				int num = this.ReadBlockData(buffer, offset + total, count - total);
-				if (num > 0)
+				int produced = this.ReadBlockData(buffer, offset + total, count - total);
+				if (produced > 0)
 				{
-					total += num;
+					total += produced;
 				}
 				else
 				{
@@ -91,7 +91,7 @@ internal sealed class Inflater
 			}
 			else if (this.blockType == 7)
 			{
-				this.trees = bk.ala;
+				this.trees = InflaterTables.FixedTrees;
 				this.blockEnded = false;
 				this.storedRemaining = 0;
 			}
@@ -101,7 +101,7 @@ internal sealed class Inflater
 				CodeEntry[] distanceCodes;
 				this.ReadDynamicTrees(this.bitReader, out literalCodes, out distanceCodes);
 				this.storedRemaining = 0;
-				this.trees = bk.alk(literalCodes, distanceCodes);
+				this.trees = InflaterTables.BuildTrees(literalCodes, distanceCodes);
 				this.blockEnded = false;
 			}
 			this.position = this.bitReader.bitPosition;
@@ -115,14 +115,14 @@ internal sealed class Inflater
 			{
 				if (this.storedRemaining > 0)
 				{
-					int num = Math.Min(count, this.storedRemaining);
-					num = this.bitReader.ReadRaw(buffer, offset, num);
+					int read = Math.Min(count, this.storedRemaining);
+					read = this.bitReader.ReadRaw(buffer, offset, read);
 					// Stored bytes also go into the history window, so later matches can refer
 					// back into them.
-					this.window.WriteBytes(buffer, offset, num);
-					this.storedRemaining -= num;
-					count -= num;
-					offset += num;
+					this.window.WriteBytes(buffer, offset, read);
+					this.storedRemaining -= read;
+					count -= read;
+					offset += read;
 				}
 			}
 			else if (!this.blockEnded)
@@ -135,7 +135,7 @@ internal sealed class Inflater
 				}
 				while (count > 0)
 				{
-					int symbol = Inflater.InflateDecoder.DecodeSymbol(this.bitReader, this.trees.LiteralTree);
+					int symbol = DecodeSymbol(this.bitReader, this.trees.LiteralTree);
 					this.blockEnded = (symbol == 256);
 					if (this.blockEnded)
 					{
@@ -149,11 +149,11 @@ internal sealed class Inflater
 					}
 					else if (symbol <= 285)
 					{
-						int length = Inflater.InflateDecoder.ReadLength(this.bitReader, symbol);
-						int dist = Inflater.InflateDecoder.ReadDistance(this.bitReader, this.trees.DistanceTree);
+						int length = ReadLength(this.bitReader, symbol);
+						int dist = ReadDistance(this.bitReader, this.trees.DistanceTree);
 						// A distance must not reach past the window size or past the number of
 						// bytes decoded so far.
-						if (dist <= 0 || dist > this.window.size || (long)dist > this.window.totalWritten)
+						if (dist <= 0 || dist > this.window.size || dist > this.window.totalWritten)
 						{
 							throw new InvalidDataException("Invalid match distance.");
 						}
@@ -197,10 +197,10 @@ internal sealed class Inflater
 		public bool SkipBytes(int count)
 		{
 			byte[] array = new byte[1024];
-			int num;
-			while (count > 0 && (num = this.Read(array, 0, Math.Min(1024, count))) > 0)
+			int read;
+			while (count > 0 && (read = this.Read(array, 0, Math.Min(1024, count))) > 0)
 			{
-				count -= num;
+				count -= read;
 			}
 			return count <= 0;
 		}
@@ -217,7 +217,7 @@ internal sealed class Inflater
 		/// Takes one bit per level, with 1 going right and 0 going left. A null child means the bit
 		/// pattern has no code assigned.
 		/// </summary>
-		private static int DecodeSymbol(Inflater.BitReader reader, HuffmanNode node)
+		private static int DecodeSymbol(BitReader reader, HuffmanNode node)
 		{
 			while (node != null && !node.IsLeaf)
 			{
@@ -227,14 +227,14 @@ internal sealed class Inflater
 			{
 				throw new InvalidDataException("Invalid Huffman code.");
 			}
-			return (int)node.Symbol;
+			return node.Symbol;
 		}
 
-		private static int ReadLength(Inflater.BitReader reader, int symbol)
+		private static int ReadLength(BitReader reader, int symbol)
 		{
 			int baseValue;
 			int extraBits;
-			bk.aln(symbol, out baseValue, out extraBits);
+			InflaterTables.GetLengthBase(symbol, out baseValue, out extraBits);
 			if (extraBits > 0)
 			{
 				return baseValue + reader.ReadBits(extraBits);
@@ -242,11 +242,11 @@ internal sealed class Inflater
 			return baseValue;
 		}
 
-		private static int ReadDistance(Inflater.BitReader reader, HuffmanNode tree)
+		private static int ReadDistance(BitReader reader, HuffmanNode tree)
 		{
-			int symbol = Inflater.InflateDecoder.DecodeSymbol(reader, tree);
-			int baseValue = bk.ale[symbol];
-			int extraBits = bk.alf[symbol];
+			int symbol = DecodeSymbol(reader, tree);
+			int baseValue = InflaterTables.DistanceBase[symbol];
+			int extraBits = InflaterTables.DistanceExtraBits[symbol];
 			if (extraBits > 0)
 			{
 				return baseValue + reader.ReadBits(extraBits);
@@ -254,49 +254,48 @@ internal sealed class Inflater
 			return baseValue;
 		}
 
-		private void ReadDynamicTrees(Inflater.BitReader reader, out CodeEntry[] literalCodes, out CodeEntry[] distanceCodes)
+		private void ReadDynamicTrees(BitReader reader, out CodeEntry[] literalCodes, out CodeEntry[] distanceCodes)
 		{
 			// 257 to 288 literal/length codes, 1 to 32 distance codes, and 4 to 19 code-length
 			// codes.
 			int literalCount = reader.ReadBits(5) + 257;
 			int distanceCount = reader.ReadBits(5) + 1;
 			int codeLengthCount = reader.ReadBits(4) + 4;
-			int[] order = bk.alb;
 			int[] codeLengths = new int[19];
 			for (int i = 0; i < codeLengthCount; i++)
 			{
-				// Code lengths arrive in the permuted order from bk.alb. Entries that are not sent
-				// stay at 0.
-				codeLengths[order[i]] = reader.ReadBits(3);
+				// Code lengths arrive in the permuted order of CodeLengthOrder. Entries that are not
+				// sent stay at 0.
+				codeLengths[InflaterTables.CodeLengthOrder[i]] = reader.ReadBits(3);
 			}
-			CodeEntry[] codeLengthCodes = bk.ali(codeLengths);
-			HuffmanNode codeLengthTree = bk.all(codeLengthCodes);
-			int[] lengths = Inflater.InflateDecoder.ReadCodeLengths(reader, codeLengthTree, literalCount + distanceCount);
+			CodeEntry[] codeLengthCodes = InflaterTables.CodesFromLengths(codeLengths);
+			HuffmanNode codeLengthTree = InflaterTables.BuildTree(codeLengthCodes);
+			int[] lengths = ReadCodeLengths(reader, codeLengthTree, literalCount + distanceCount);
 			literalCodes = new CodeEntry[literalCount];
 			for (int j = 0; j < literalCount; j++)
 			{
 				literalCodes[j].Code = lengths[j];
 			}
-			bk.alj(literalCodes);
+			InflaterTables.AssignCanonicalCodes(literalCodes);
 			distanceCodes = new CodeEntry[distanceCount];
 			for (int k = 0; k < distanceCount; k++)
 			{
 				distanceCodes[k].Code = lengths[k + literalCount];
 			}
-			bk.alj(distanceCodes);
+			InflaterTables.AssignCanonicalCodes(distanceCodes);
 		}
 
 		/// <summary>
 		/// Expands run-length-coded lengths. 16 repeats the previous length 3 to 6 times, 17 gives
 		/// 3 to 10 zeros, and 18 gives 11 to 138 zeros. Any run that goes past count throws.
 		/// </summary>
-		private static int[] ReadCodeLengths(Inflater.BitReader reader, HuffmanNode tree, int count)
+		private static int[] ReadCodeLengths(BitReader reader, HuffmanNode tree, int count)
 		{
 			int[] lengths = new int[count];
 			int i = 0;
 			while (i < count)
 			{
-				int symbol = Inflater.InflateDecoder.DecodeSymbol(reader, tree);
+				int symbol = DecodeSymbol(reader, tree);
 				if (symbol < 16)
 				{
 					lengths[i] = symbol;
@@ -338,7 +337,7 @@ internal sealed class Inflater
 			return lengths;
 		}
 
-		private Inflater.BitReader bitReader;
+		private BitReader bitReader;
 
 		private HuffmanTrees trees;
 
@@ -360,7 +359,7 @@ internal sealed class Inflater
 		/// One byte more than the 32768 history, so the window size check allows a distance of
 		/// 32768.
 		/// </summary>
-		private Inflater.OutputWindow window = new Inflater.OutputWindow(32769);
+		private OutputWindow window = new OutputWindow(32769);
 
 		private int blockType = -1;
 
@@ -380,7 +379,7 @@ internal sealed class Inflater
 
 		internal int ReadBits(int count)
 		{
-			this.bitPosition += (long)count;
+			this.bitPosition += count;
 			int needed = count - (this.available - this.consumed);
 			while (needed > 0)
 			{
@@ -415,7 +414,7 @@ internal sealed class Inflater
 		{
 			if (this.available != this.consumed)
 			{
-				this.bitPosition += (long)(this.available - this.consumed);
+				this.bitPosition += this.available - this.consumed;
 			}
 			this.available = (this.consumed = 0);
 			this.buffer = 0u;
@@ -427,9 +426,9 @@ internal sealed class Inflater
 		/// </summary>
 		internal int ReadRaw(byte[] target, int offset, int count)
 		{
-			int num = this.stream.Read(target, offset, count);
-			this.bitPosition += (long)(num << 3);
-			return num;
+			int read = this.stream.Read(target, offset, count);
+			this.bitPosition += read << 3;
+			return read;
 		}
 
 		private uint buffer;
@@ -467,7 +466,7 @@ internal sealed class Inflater
 
 		internal void WriteBytes(byte[] source, int offset, int count)
 		{
-			this.totalWritten += (long)count;
+			this.totalWritten += count;
 			// When a write fills the whole window, only the last size bytes are kept and position
 			// goes back to 0.
 			if (count >= this.size)
