@@ -13,7 +13,7 @@ public class Chart : MonoBehaviour {
 	private float[,] notas = new float[0, 3];
 	private bool carregado;
 
-	public void fu (int song, string mode, int type) {
+	public void Load (int song, string mode, int type) {
 		string texto;
 		if (type == 0) {
 			texto = (Resources.Load ("chart-" + song) as TextAsset).text;
@@ -33,26 +33,26 @@ public class Chart : MonoBehaviour {
 		carregado = true;
 	}
 
-	public bool ga () {
+	public bool IsLoaded () {
 		return carregado;
 	}
 
-	public int fx () {
+	public int NoteCount () {
 		return notas.GetLength (0);
 	}
 
 	/// <summary>
 	/// Field 0 is the note's time, 1 its trail's duration (0 for none), 2 its lane.
 	/// </summary>
-	public float fw (int i, int campo) {
+	public float GetNote (int i, int campo) {
 		return notas [i, campo];
 	}
 
-	public float fy () {
+	public float GetEndTime () {
 		return fim;
 	}
 
-	public string fz () {
+	public string GetTitle () {
 		return titulo;
 	}
 }

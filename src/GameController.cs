@@ -363,7 +363,7 @@ public class GameController : MonoBehaviour {
 		nivel = Codec.LoadInt (ResourceStringProvider.LookupString(15462));
 		faixa = Codec.LoadInt (ResourceStringProvider.LookupString(15471));
 		som.BeginTrack (nivel, faixa, delay);
-		leitor.fu (nivel, gamemode, faixa);
+		leitor.Load(nivel, gamemode, faixa);
 		
 		StartCoroutine (CountdownRoutine (true));
 	}
@@ -521,7 +521,7 @@ public class GameController : MonoBehaviour {
 			}
 		}
 
-		if (!playing || colisao || !leitor.ga ()) {
+		if (!playing || colisao || !leitor.IsLoaded()) {
 			return;
 		}
 
@@ -541,15 +541,15 @@ public class GameController : MonoBehaviour {
 		}
 
 		//Cria os objetos
-		if(indiceNota<leitor.fx()){
-			if(notas.Count<leitor.fx()){
+		if(indiceNota<leitor.NoteCount()){
+			if(notas.Count<leitor.NoteCount()){
 				// At most 4 notes spawn per step. Any others due keep for the next step because
 				// indiceNota only moves on after a spawn.
 				for (int i=0; i<4; i++) {
-					if (time + 0.1f + posicInstancia>leitor.fw(indiceNota,0)) { 
-						cria(indiceNota,(int)leitor.fw(indiceNota,2),leitor.fw(indiceNota,1));
+					if (time + 0.1f + posicInstancia>leitor.GetNote(indiceNota,0)) { 
+						cria(indiceNota,(int)leitor.GetNote(indiceNota,2),leitor.GetNote(indiceNota,1));
 						indiceNota++;
-						if(indiceNota>=leitor.fx()){
+						if(indiceNota>=leitor.NoteCount()){
 							break;
 						}
 					}else{
@@ -560,10 +560,10 @@ public class GameController : MonoBehaviour {
 		}else{
 			// The button is turned off 1 s before the chart ends, so the player cannot pause into
 			// the results sequence.
-			if (time + 1f > leitor.fy() && !ativaFinalScreen) {
+			if (time + 1f > leitor.GetEndTime() && !ativaFinalScreen) {
 				ativaControle(0);
 			}
-			if (time > leitor.fy() && !isGameOver) { //acabou a musica
+			if (time > leitor.GetEndTime() && !isGameOver) { //acabou a musica
 				isGameOver=true;
 				ativaControle(0);
 				som.ResetFlags ();
@@ -584,7 +584,7 @@ public class GameController : MonoBehaviour {
 			
 			// How far the note is past its spawn moment, in seconds. Round snaps it down to whole
 			// noteSize steps so motion moves in fixed increments.
-			float dist= time + posicInstancia - leitor.fw(numeroOBJ,0); //Distancia da nota
+			float dist= time + posicInstancia - leitor.GetNote(numeroOBJ,0); //Distancia da nota
 			dist=Round(dist);
 			
 			// Target z: each noteSize step moves velocidade/50 units toward the player. E.g.
@@ -600,7 +600,7 @@ public class GameController : MonoBehaviour {
 				// Once a trailed note passes z -12 its trail shrinks by the same amount the note
 				// moved (corrigeNota is negative), and shifts by half of it, so the part past the
 				// keys is consumed.
-				if(notas[i].position.z<-12&&leitor.fw(numeroOBJ,1)>0) {
+				if(notas[i].position.z<-12&&leitor.GetNote(numeroOBJ,1)>0) {
 					Vector3 scaleTempGM = filhode[i].localPosition;
 					filhode[i].localPosition = new Vector3 (scaleTempGM.x, scaleTempGM.y, scaleTempGM.z - corrigeNota / 2);
 
@@ -724,10 +724,10 @@ public class GameController : MonoBehaviour {
 				}
 			} else {
 				// Length of this note's trail in world units: chart duration times multPEX.
-				float multPEXZ = leitor.fw(numeroOBJ,1) * multPEX; 
+				float multPEXZ = leitor.GetNote(numeroOBJ,1) * multPEX; 
 				if(ot.acertada==0) {
 					if(notas[i].position.z < inicio){
-						if(leitor.fw(numeroOBJ,1)>0) {
+						if(leitor.GetNote(numeroOBJ,1)>0) {
 							filhode[i].renderer.material = cinza; //rastro-cinza
 						}
 						
@@ -744,7 +744,7 @@ public class GameController : MonoBehaviour {
 							som.SetDucked(Setido);
 						}
 					}
-				} else if(ot.acertada==1&&ot.acertRastro!=2&&leitor.fw(numeroOBJ,1)>0) {
+				} else if(ot.acertada==1&&ot.acertRastro!=2&&leitor.GetNote(numeroOBJ,1)>0) {
 					// While the lane is held after the head was hit, the trail scores. The first
 					// held step only turns on the lane glow; later steps score by distance moved.
 					if(IsFretHeld(ot.qNota)) {
@@ -1256,14 +1256,14 @@ public class GameController : MonoBehaviour {
 			canvasGO.SetActive(false);
 		}
 		playing = false;
-		// Integer percent, rounded down. leitor.fx() must be nonzero or the division throws.
-		percentual = acertos * 100 / leitor.fx ();
+		// Integer percent, rounded down. leitor.NoteCount() must be nonzero or the division throws.
+		percentual = acertos * 100 / leitor.NoteCount();
 		
 		GameObject.Find(ResourceStringProvider.LookupString(15213)).transform.localPosition=new Vector3(100,0,0); 
 		GameObject.Find(ResourceStringProvider.LookupString(15184)).transform.localPosition=new Vector3(100,0,0);
 		GameObject.Find(ResourceStringProvider.LookupString(15173)).transform.localPosition=new Vector3(0,0,0);
 		
-		GameObject.Find(ResourceStringProvider.LookupString(15177)).guiText.text = leitor.fz();
+		GameObject.Find(ResourceStringProvider.LookupString(15177)).guiText.text = leitor.GetTitle();
 		
 		if(score <= Mathf.Round(scoreTime+totalPforte+forteScore)) {
 			GameObject.Find (ResourceStringProvider.LookupString(15024)).guiText.text = string.Empty + Mathf.Round (score);
@@ -1352,13 +1352,13 @@ public class GameController : MonoBehaviour {
 				recorde = (int)Mathf.Round(scoreTime + totalPforte + forteScore);
 			}
 			Codec.SetValue(chave, recorde);
-			RemoteSave.agk(chave, recorde);
+			RemoteSave.SetValue(chave, recorde);
 		}
 		// A random marker is written locally and remotely on every finish, record or not.
 		string marca = string.Empty + UnityEngine.Random.value;
 		Codec.SetValue(ResourceStringProvider.LookupString(15091) + opGamemode, marca);
-		RemoteSave.agj(ResourceStringProvider.LookupString(15091) + opGamemode, marca);
-		RemoteSave.ahc();
+		RemoteSave.SetValue(ResourceStringProvider.LookupString(15091) + opGamemode, marca);
+		RemoteSave.Save();
 		if (recorde > 0) {
 			StartCoroutine(SubmitScoreRoutine(recorde, sequenciaF, opGamemode));
 		}

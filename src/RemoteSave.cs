@@ -4,7 +4,7 @@ using System.IO;
 
 /// <summary>
 /// The player's save in the cloud store. The store is not reached here: its stand-in is a
-/// key/value file, RemoteSave.txt in the data folder, read on first use and written by ahc.
+/// key/value file, RemoteSave.txt in the data folder, read on first use and written by Save.
 /// </summary>
 public static class RemoteSave
 {
@@ -37,17 +37,17 @@ public static class RemoteSave
 		}
 	}
 
-	public static void agj(string key, string value)
+	public static void SetValue(string key, string value)
 	{
 		Values[key] = value;
 	}
 
-	public static void agk(string key, int value)
+	public static void SetValue(string key, int value)
 	{
 		Values[key] = value.ToString();
 	}
 
-	public static string ago(string key)
+	public static string LoadString(string key)
 	{
 		string value;
 		return Values.TryGetValue(key, out value) ? value : string.Empty;
@@ -56,17 +56,17 @@ public static class RemoteSave
 	/// <summary>
 	/// 0 for a key never saved or not a number.
 	/// </summary>
-	public static int agq(string key)
+	public static int LoadInt(string key)
 	{
 		int value;
-		int.TryParse(ago(key), out value);
+		int.TryParse(LoadString(key), out value);
 		return value;
 	}
 
 	/// <summary>
 	/// Sends the values to the store.
 	/// </summary>
-	public static void ahc()
+	public static void Save()
 	{
 		List<string> lines = new List<string>();
 		foreach (KeyValuePair<string, string> kv in Values)

@@ -117,7 +117,7 @@ public class menuMus : MonoBehaviour {
 			scoreSuffix	= Codec.LoadString(ResourceStringProvider.LookupString(15730));
 		}
 		localSaveVersion	= Codec.LoadString(ResourceStringProvider.LookupString(15091) + scoreSuffix);
-		remoteSaveVersion	= RemoteSave.ago(ResourceStringProvider.LookupString(15091) + scoreSuffix);
+		remoteSaveVersion	= RemoteSave.LoadString(ResourceStringProvider.LookupString(15091) + scoreSuffix);
 
 		fbLoggedIn = Codec.LoadString("fbLogado");
 	
@@ -343,32 +343,32 @@ public class menuMus : MonoBehaviour {
 
 							// If the local and remote save versions differ, or no local version
 							// exists, every nonzero local best is copied to remote storage. On the
-							// last row, the version is written and `RemoteSave.ahc` is called
+							// last row, the version is written and `RemoteSave.Save` is called
 							// once. Otherwise scores are read from remote storage.
 							if (localSaveVersion == string.Empty || localSaveVersion != remoteSaveVersion) {
 								int bestScore = Codec.LoadInt (ResourceStringProvider.LookupString(15944) + songList.GetCell (i, 5) + scoreSuffix);
 
 								if (bestScore != 0) {
-									RemoteSave.agk (ResourceStringProvider.LookupString(15944) + songList.GetCell (i, 5) + scoreSuffix, bestScore);
+									RemoteSave.SetValue(ResourceStringProvider.LookupString(15944) + songList.GetCell (i, 5) + scoreSuffix, bestScore);
 								}
 								
-								// The version write and `ahc` call happen only once, after the
+								// The version write and `Save` call happen only once, after the
 								// final row's score has been queued.
 								if (i + 1 == count) {
 									if (localSaveVersion != string.Empty) {
-										RemoteSave.agj(ResourceStringProvider.LookupString(15091) + scoreSuffix, localSaveVersion);
+										RemoteSave.SetValue(ResourceStringProvider.LookupString(15091) + scoreSuffix, localSaveVersion);
 									} else {
 										// A missing local version starts at "1" on both sides, so
 										// the next build takes the read-only branch.
 										Codec.SetValue (ResourceStringProvider.LookupString(15091) + scoreSuffix, "1");
-										RemoteSave.agj(ResourceStringProvider.LookupString(15091) + scoreSuffix, "1");
+										RemoteSave.SetValue(ResourceStringProvider.LookupString(15091) + scoreSuffix, "1");
 									}
-									RemoteSave.ahc();
+									RemoteSave.Save();
 								}
 								
 								newMusGame.transform.Find (ResourceStringProvider.LookupString(12617)).GetComponent<TextMesh> ().text = string.Empty + bestScore;
 							} else {
-								newMusGame.transform.Find (ResourceStringProvider.LookupString(12617)).GetComponent<TextMesh> ().text = string.Empty + RemoteSave.agq (ResourceStringProvider.LookupString(15944) + songList.GetCell (i, 5) + scoreSuffix);
+								newMusGame.transform.Find (ResourceStringProvider.LookupString(12617)).GetComponent<TextMesh> ().text = string.Empty + RemoteSave.LoadInt(ResourceStringProvider.LookupString(15944) + songList.GetCell (i, 5) + scoreSuffix);
 							}
 
 							bool isCustom = false;
@@ -943,9 +943,9 @@ public class menuMus : MonoBehaviour {
 
 					// Before a song opens, its local best is pushed to remote storage if the two
 					// differ.
-					if (actualScoreInt != 0 && actualScoreInt != RemoteSave.agq (ResourceStringProvider.LookupString(15944) + songList.GetCell (selectedSong, 5) + scoreSuffix)) {
-						RemoteSave.agk (ResourceStringProvider.LookupString(15944) + songList.GetCell (selectedSong, 5) + scoreSuffix, actualScoreInt);
-						RemoteSave.ahc ();
+					if (actualScoreInt != 0 && actualScoreInt != RemoteSave.LoadInt(ResourceStringProvider.LookupString(15944) + songList.GetCell (selectedSong, 5) + scoreSuffix)) {
+						RemoteSave.SetValue(ResourceStringProvider.LookupString(15944) + songList.GetCell (selectedSong, 5) + scoreSuffix, actualScoreInt);
+						RemoteSave.Save();
 					}
 
 					// Column 7 selects the song type: "0" plays now, "1" needs the single-song
@@ -1541,7 +1541,7 @@ public class menuMus : MonoBehaviour {
 	
 	private void ShowSongDetails() {
 		string songKey = songList.GetCell (selectedSong, 5);
-		int bestScore = RemoteSave.agq (ResourceStringProvider.LookupString(15944) + songKey + scoreSuffix);
+		int bestScore = RemoteSave.LoadInt(ResourceStringProvider.LookupString(15944) + songKey + scoreSuffix);
 		bool loggedIn = fbLoggedIn == "true";
 
 		// The friends' leaderboard is shown only for logged-in players who already have a score.
@@ -1605,7 +1605,7 @@ public class menuMus : MonoBehaviour {
 			string cacheFileName = Codec.StringToMD5Hash (ResourceStringProvider.LookupString(14415) + songKey);
 			string cacheDirectory = Application.persistentDataPath + ResourceStringProvider.LookupString(14412);
 
-			int localScore = RemoteSave.agq (ResourceStringProvider.LookupString(15944) + songKey + scoreSuffix);
+			int localScore = RemoteSave.LoadInt(ResourceStringProvider.LookupString(15944) + songKey + scoreSuffix);
 			int userScore = Codec.LoadInt (ResourceStringProvider.LookupString(14581));
 
 			// Every existing row is hidden and its photo reset before reloading. Rows that

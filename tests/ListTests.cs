@@ -38,10 +38,10 @@ public class ListTests : SceneTest
 	private static void SaveRecord(int song, int score)
 	{
 		Codec.SetValue(L(15944) + song + L(15827), score);
-		RemoteSave.agk(L(15944) + song + L(15827), score);
+		RemoteSave.SetValue(L(15944) + song + L(15827), score);
 		Codec.SetValue(L(15091) + L(15827), "0.5");
-		RemoteSave.agj(L(15091) + L(15827), "0.5");
-		RemoteSave.ahc();
+		RemoteSave.SetValue(L(15091) + L(15827), "0.5");
+		RemoteSave.Save();
 	}
 
 	[Fact]
@@ -61,9 +61,9 @@ public class ListTests : SceneTest
 		RunOn(5, "3.5 tap " + Row0);
 		Assert.Equal(new[] { 1, 0, 0 }, new[] { Codec.LoadInt(L(15462)), Codec.LoadInt(L(15471)), Codec.LoadInt(L(15615)) });
 		Assert.Contains("[load] " + L(13918), Output);
-		Assert.Equal(20, RemoteSave.agq(L(15944) + 1 + L(15827)));
+		Assert.Equal(20, RemoteSave.LoadInt(L(15944) + 1 + L(15827)));
 		RunOn(5.2f);
-		Assert.Equal("Kitty Cat Caper", Script<Chart>().fz());
+		Assert.Equal("Kitty Cat Caper", Script<Chart>().GetTitle());
 	}
 
 	[Fact]

@@ -33,7 +33,7 @@ public class PlayTests : SceneTest
 	private static IEnumerable<string> PressAll(Chart chart, float holdTrails)
 	{
 		List<string> script = new List<string>();
-		for (int i = 0; i < chart.fx(); i++) script.AddRange(Press(chart.fw(i, 0) + Lead, (int)chart.fw(i, 2), chart.fw(i, 1) > 0 ? holdTrails : 0.1f));
+		for (int i = 0; i < chart.NoteCount(); i++) script.AddRange(Press(chart.GetNote(i, 0) + Lead, (int)chart.GetNote(i, 2), chart.GetNote(i, 1) > 0 ? holdTrails : 0.1f));
 		return script;
 	}
 
@@ -41,14 +41,14 @@ public class PlayTests : SceneTest
 	public void PlayingEveryNoteEndsOnResultsAndSavesTheRecord()
 	{
 		Chart chart = new GameObject("chart").AddComponent<Chart>();
-		chart.fu(10, L(15827), 0);
+		chart.Load(10, L(15827), 0);
 		GameController game = Play(10, 28, PressAll(chart, 0.1f));
 		Assert.Equal("Middle Ages", Text(L(15177)));
 		Assert.Equal(new[] { "340", "32", "100", "32", "0", "0" }, new[] { 15024, 15015, 15023, 14996, 15000, 14990 }.Select(id => Text(L(id))));
 		Assert.Equal(L(15601) + 4, game.multiplicador.text);
 		Assert.Equal(340, Codec.LoadInt(L(15944) + 10 + L(15827)));
-		Assert.Equal(340, RemoteSave.agq(L(15944) + 10 + L(15827)));
-		Assert.Equal(Codec.LoadString(L(15091) + L(15827)), RemoteSave.ago(L(15091) + L(15827)));
+		Assert.Equal(340, RemoteSave.LoadInt(L(15944) + 10 + L(15827)));
+		Assert.Equal(Codec.LoadString(L(15091) + L(15827)), RemoteSave.LoadString(L(15091) + L(15827)));
 		Assert.Contains("[www] POST " + L(15838) + L(14399), Output);
 		Assert.Equal(string.Empty, Codec.LoadString(L(14542)));
 	}
@@ -89,7 +89,7 @@ public class PlayTests : SceneTest
 	public void HeldTrailScoresUntilReleased()
 	{
 		Chart chart = new GameObject("chart").AddComponent<Chart>();
-		chart.fu(1, L(15827), 0);
+		chart.Load(1, L(15827), 0);
 		GameController held = Play(1, 11, PressAll(chart, 1.3f).Take(10));
 		float heldScore = Field<float>(held, "score");
 		Engine.Reset();
@@ -167,7 +167,7 @@ public class PlayTests : SceneTest
 		Play(1, 22, Press(1 + Lead, 0));
 		Assert.Equal("5", Text(L(15024)));
 		Assert.Equal(1000, Codec.LoadInt(L(15944) + 1 + L(15827)));
-		Assert.Equal(0, RemoteSave.agq(L(15944) + 1 + L(15827)));
+		Assert.Equal(0, RemoteSave.LoadInt(L(15944) + 1 + L(15827)));
 		Assert.DoesNotContain(Output, l => l.StartsWith("[www] POST"));
 	}
 
