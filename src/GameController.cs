@@ -18,10 +18,10 @@ public class GameController : MonoBehaviour {
 	public GameObject nota;
 	public GameObject rastroGC;
 	private float multPEX; //Comprimento do rastro por unidade de duracao da nota
-	public static int StarCount;
+	public static int SyncOffset;
 	private List<Transform> notas; //Lista de objetos na tela
-	private List<Transform> mylist; // Cubes das notas
-	private List<Transform> filhode; // Rastros das notas
+	private List<Transform> cubos; // Cubes das notas
+	private List<Transform> rastrosNota; // Rastros das notas
 	private int sequencia;
 	private int sequenciaA;
 	private int sequenciaB;
@@ -29,23 +29,23 @@ public class GameController : MonoBehaviour {
 	private int multZera;
 	private int multS;
 	private float score; // Pontuacao  
-	private int setid;
-	private int qNotas;
+	private int scoreMostrado;
+	private int contagem;
 	private float scoreTime;
 	private float totalPforte;
 	private float forteScore;
-	private int cSam;
-	private float latency;
+	private int sorteio;
+	private float pontosRastro;
 	private Vector3 toqueAtual;
 	private Vector3 toqueInicio;
 	private float time;
 	private float timeOld;
-	private float velocity;
+	private float alvoZ;
 	private int indiceNota; //Proxima nota a ser criada
 	private float posicInstancia;
 	private float postemp;
-	private float velocidOriginal;
-	private bool colisao;
+	private float postempOriginal;
+	private bool parado;
 	private bool playing;
 	public static bool isPaused; //Pausado?
 	private bool botaoAtivo;
@@ -57,9 +57,9 @@ public class GameController : MonoBehaviour {
 	private float pos2;
 	private int nivel;
 	private int faixa;
-	private int ilt;
-	private int multPWP;
-	private int setidPWP;
+	private int quadroFlash;
+	private int marcaVida;
+	private int marcaMostrada;
 	private float proporcao;
 	private bool bannerAtivo;
 	private bool toqueLiberado;
@@ -126,9 +126,9 @@ public class GameController : MonoBehaviour {
 	private float inicio = -15.5f;
 	private float velocidade = 20.0f;
 	private string gamemode = ResourceStringProvider.LookupString(15827);
-	private System.Globalization.NumberFormatInfo ESP = System.Globalization.CultureInfo.InvariantCulture.NumberFormat;
-	private int loop = 31;
-	private bool Setido = true;
+	private System.Globalization.NumberFormatInfo numberFormat = System.Globalization.CultureInfo.InvariantCulture.NumberFormat;
+	private int vida = 31;
+	private bool acertando = true;
 	private float noteSize = 0.020833334f;
 	private string idioma = ResourceStringProvider.LookupString(15825);
 	private string urlServidor = ResourceStringProvider.LookupString(15838);
@@ -159,8 +159,8 @@ public class GameController : MonoBehaviour {
 		openFade = GetComponent<ScreenFader> (); //Fade de transicao da cena
 		//Listas para guardar virtualmente os objetos
 		notas = new List<Transform>();
-		mylist = new List<Transform>();
-		filhode = new List<Transform>();
+		cubos = new List<Transform>();
+		rastrosNota = new List<Transform>();
 
 		//Numero de Teclas/Frets
 		nFrets = 5;
@@ -202,9 +202,9 @@ public class GameController : MonoBehaviour {
 		}
 		
 		if(Codec.LoadInt(ResourceStringProvider.LookupString(15718)) != 0) {
-			StarCount = Codec.LoadInt(ResourceStringProvider.LookupString(15718));
+			SyncOffset = Codec.LoadInt(ResourceStringProvider.LookupString(15718));
 		}
-		GameObject.Find(ResourceStringProvider.LookupString(15725)).guiText.text = string.Empty + StarCount;
+		GameObject.Find(ResourceStringProvider.LookupString(15725)).guiText.text = string.Empty + SyncOffset;
 		
 		//////////////////GAMEMODE
 		if(gamemode == ResourceStringProvider.LookupString(15827)) {
@@ -298,7 +298,7 @@ public class GameController : MonoBehaviour {
 		multiplicador.text = ResourceStringProvider.LookupString(15601);
 		indiceNota = 0;
 
-		qNotas = 4; // Qdade de digitos na contagem regressiva
+		contagem = 4; // Qdade de digitos na contagem regressiva
 
 		time = 0;
 
@@ -329,12 +329,12 @@ public class GameController : MonoBehaviour {
 
 		//Puxa a variavel calibração e ajusta a divisão original
 		postemp = postemp - Codec.LoadInt(ResourceStringProvider.LookupString(15615))*0.02083f;
-		velocidOriginal = postemp;
+		postempOriginal = postemp;
 		postemp = postemp + Codec.LoadFloat(ResourceStringProvider.LookupString(15589));
 		
-		// Spawn lead time. StarCount shifts it in the same 0.02083 s steps and is saved and
+		// Spawn lead time. SyncOffset shifts it in the same 0.02083 s steps and is saved and
 		// reapplied from the pause menu.
-		posicInstancia = postemp - StarCount*0.02083f;
+		posicInstancia = postemp - SyncOffset*0.02083f;
 
 		// Trail length per second of note duration. Notes cover velocidade/50 units per noteSize
 		// step, which is velocidade * 48/50 per second, e.g. 20 gives 19.2.
@@ -355,7 +355,7 @@ public class GameController : MonoBehaviour {
 		pauseControlGO.SetActive(false);
 
 		//Define o delay de inicio da musica e do gameplay
-		delay = (posicInstancia - velocidOriginal) * -1;
+		delay = (posicInstancia - postempOriginal) * -1;
 		playing = true;
 
 		ativaControle (0);
@@ -373,78 +373,75 @@ public class GameController : MonoBehaviour {
 	/// match the lane positions set in Start. gpos is the trail duration, 0 for none.
 	/// </summary>
 	void cria(int i, int p, float gpos) { //Cria o objeto na tela
-		float motivo = 0f;
+		float posX = 0f;
 		if (p == 0) {
 			if (gamemode == ResourceStringProvider.LookupString(15827)) {
-				motivo = -3f;
+				posX = -3f;
 			} else if (gamemode == ResourceStringProvider.LookupString(15603)) {
-				motivo = -4.1f;
+				posX = -4.1f;
 			} else {
-				motivo = -5f;
+				posX = -5f;
 			}
 		} else if (p == 1) {
 			if (gamemode == ResourceStringProvider.LookupString(15827)) {
-				motivo = 0f;
+				posX = 0f;
 			} else if (gamemode == ResourceStringProvider.LookupString(15603)) {
-				motivo = -1.375f;
+				posX = -1.375f;
 			} else {
-				motivo = -2.5f;
+				posX = -2.5f;
 			}
 		} else if (p == 2) {
 			if (gamemode == ResourceStringProvider.LookupString(15827)) {
-				motivo = 3f;
+				posX = 3f;
 			} else if (gamemode == ResourceStringProvider.LookupString(15603)) {
-				motivo = 1.375f;
+				posX = 1.375f;
 			} else {
-				motivo = 0f;
+				posX = 0f;
 			}
 		} else if (p == 3) {
 			if (gamemode == ResourceStringProvider.LookupString(15603)) {
-				motivo = 4.1f;
+				posX = 4.1f;
 			} else {
-				motivo = 2.5f;
+				posX = 2.5f;
 			}
 		} else if (p == 4) {
-			motivo = 5f;
+			posX = 5f;
 		}
-		Vector3 position = new Vector3(motivo,0.1f,pos2); 
-		Quaternion gds = Quaternion.identity;
-		Transform myGO=PoolManager.Pools[ResourceStringProvider.LookupString(15446)].Spawn(nota.transform,position,gds);
-		realocate(myGO,gpos,p);
-		Nota ot=myGO.GetComponent<Nota>();
-		ot.qNota= p;//Passa para a nota qual é o seu numero em p
-		ot.acertada=0; // Inicia contando se a nota nao foi acertada.
-		ot.acertRastro=0;
+		Vector3 position = new Vector3(posX,0.1f,pos2); 
+		Transform myGO=PoolManager.Pools[ResourceStringProvider.LookupString(15446)].Spawn(nota.transform,position,Quaternion.identity);
+		criaRastro(myGO,gpos,p);
+		Nota dadosNota=myGO.GetComponent<Nota>();
+		dadosNota.qNota= p;//Passa para a nota qual é o seu numero em p
+		dadosNota.acertada=0; // Inicia contando se a nota nao foi acertada.
+		dadosNota.acertRastro=0;
 		if(gpos==0) {
 			// A note with no trail starts with acertRastro 3, so none of the trail states 0 to 2
 			// apply to it.
-			ot.acertRastro=3;
+			dadosNota.acertRastro=3;
 		}
 		
-		mylist.Add(myGO.transform.Find(ResourceStringProvider.LookupString(15452)));
+		cubos.Add(myGO.transform.Find(ResourceStringProvider.LookupString(15452)));
 		
-		mylist[mylist.Count-1].renderer.material=notaCor[p]; //Colore o Cube
+		cubos[cubos.Count-1].renderer.material=notaCor[p]; //Colore o Cube
 		
 		myGO.name=ResourceStringProvider.LookupString(15431)+i;
 		notas.Add(myGO); // adiciona o objeto criado na lista
 	}
 		
-	void realocate(Transform myGO,float gpos,int num) { //Instancia o objeto "Rastro" da nota
+	void criaRastro(Transform myGO,float gpos,int num) { //Instancia o objeto "Rastro" da nota
 		if(gpos==0) {
-			// Keeps notas, mylist and filhode index-aligned: a note without a trail still gets a
+			// Keeps notas, cubos and rastrosNota index-aligned: a note without a trail still gets a
 			// null slot here, so the i-th entry of each list belongs to the same note.
-			filhode.Add(null); //Manter os vetores na mesma posição. Se for nulo, pular depois.
+			rastrosNota.Add(null); //Manter os vetores na mesma posição. Se for nulo, pular depois.
 			return;
 		}
-		Vector3 sevoy = Vector3.zero;
-		Quaternion treino = Quaternion.identity;
-		Transform myRastro = PoolManager.Pools [ResourceStringProvider.LookupString(15446)].Spawn (rastroGC.transform, sevoy, treino);
-		float mold=multPEX*gpos;
+		Transform myRastro = PoolManager.Pools [ResourceStringProvider.LookupString(15446)].Spawn (rastroGC.transform, Vector3.zero, Quaternion.identity);
+		float comprimento=multPEX*gpos;
 		// Trail ticks left to score, e.g. gpos 0.5 with noteSize 1/48 gives round(24 - 8) = 16.
 		// Short trails can come out zero or negative and then score nothing.
 		myGO.GetComponent<Nota>().rastroQtd=(int)Mathf.Round(gpos/noteSize-8f);
 
-		myRastro.localScale = new Vector3(0.2f,mold,0f);
+		myRastro.localScale = new Vector3(0.2f,comprimento,0f);
 		//Correcao dos filhos que ficavam virados para frente
 		myRastro.Rotate(90,0,0);
 		myRastro.parent=myGO.transform;
@@ -453,29 +450,29 @@ public class GameController : MonoBehaviour {
 		myRastro.localPosition=new Vector3(0,-0.07f,myRastro.localScale.y/2);
 		myRastro.renderer.material = fretCor[num];
 		myRastro.name = ResourceStringProvider.LookupString(15428);
-		filhode.Add (myRastro);
+		rastrosNota.Add (myRastro);
 	}
 
 	/// <summary>
-	/// Counts qNotas down from 4 and shows 3, 2, 1, one every 0.8 s, by restarting itself. It then
-	/// resets qNotas to 4 and starts the music. qNotas == 4 means no countdown is running, and
+	/// Counts contagem down from 4 and shows 3, 2, 1, one every 0.8 s, by restarting itself. It then
+	/// resets contagem to 4 and starts the music. contagem == 4 means no countdown is running, and
 	/// input checks rely on that.
 	/// </summary>
 	IEnumerator CountdownRoutine(bool inicial) {
 		if (inicial) {
-			if (qNotas == 4) {
+			if (contagem == 4) {
 				yield return new WaitForSeconds(1f); //Acertar a musica com o tempo de preparacao
 			}
-		} else if (qNotas == 4) {
+		} else if (contagem == 4) {
 			yield return new WaitForSeconds(0.3f);
 		}
-		qNotas=qNotas-1;
-		regressiva.text = string.Empty + qNotas;
+		contagem=contagem-1;
+		regressiva.text = string.Empty + contagem;
 		tocaSom(4);
 
 		yield return new WaitForSeconds(0.8f);
 
-		if (qNotas > 1) {
+		if (contagem > 1) {
 			StartCoroutine(CountdownRoutine(false));
 			yield break;
 		}
@@ -485,13 +482,13 @@ public class GameController : MonoBehaviour {
 		if(pauseControlGO.activeSelf) {
 			pauseControlGO.SetActive(false);
 		}
-		qNotas=4;
+		contagem=4;
 		isPaused=false;
 		isGameOver=false;
 		ativaFinalScreen=false;
 		regressiva.text = string.Empty;
-		colisao=false;
-		som.RequestStop (); //Inicia a musica
+		parado=false;
+		som.StartPlayback (); //Inicia a musica
 	}
 
 	void ativaControle(int modo) {
@@ -511,17 +508,17 @@ public class GameController : MonoBehaviour {
 	
 	void FixedUpdate() { 
 		//FLASH RASTRO
-		if (ilt != 99) {
-			if (ilt >= listaTextura.Length) {
-				ilt = 99;
+		if (quadroFlash != 99) {
+			if (quadroFlash >= listaTextura.Length) {
+				quadroFlash = 99;
 				GameObject.Find(ResourceStringProvider.LookupString(15628)).SetActive(false);
 			} else {
-				flashMat.SetTexture(ResourceStringProvider.LookupString(15437), listaTextura[ilt]);
-				ilt++;
+				flashMat.SetTexture(ResourceStringProvider.LookupString(15437), listaTextura[quadroFlash]);
+				quadroFlash++;
 			}
 		}
 
-		if (!playing || colisao || !leitor.IsLoaded()) {
+		if (!playing || parado || !leitor.IsLoaded()) {
 			return;
 		}
 
@@ -569,15 +566,15 @@ public class GameController : MonoBehaviour {
 				som.ResetFlags ();
 				// Score is rounded and parsed with the invariant culture so the decimal separator
 				// does not depend on the device locale.
-				Final (int.Parse(string.Empty + Mathf.Round(score), ESP), nivel, gamemode); // Salva o score final
+				Final (int.Parse(string.Empty + Mathf.Round(score), numberFormat), nivel, gamemode); // Salva o score final
 				StartCoroutine (EndSequenceRoutine (true));
 			}
 		}
 
 		//Mover as notas
 		for(int i=0;i<notas.Count;i++){
-			Nota ot=notas[i].GetComponent<Nota>();
-			int mnota= ot.qNota;
+			Nota dadosNota=notas[i].GetComponent<Nota>();
+			int mnota= dadosNota.qNota;
 			
 			//Busca o numero correspondente da nota
 			int numeroOBJ =int.Parse(notas[i].name.Replace (ResourceStringProvider.LookupString(15431), string.Empty));
@@ -589,44 +586,44 @@ public class GameController : MonoBehaviour {
 			
 			// Target z: each noteSize step moves velocidade/50 units toward the player. E.g.
 			// velocidade 20 and dist 0.5 s give 24 steps * 0.4 = 9.6, so z = 24 - 9.6 = 14.4.
-			velocity= pos2 + dist / noteSize * (velocidade / 50f) * -1f;
+			alvoZ= pos2 + dist / noteSize * (velocidade / 50f) * -1f;
 			
 			// Notes only ever move toward lower z; if the smoothed clock steps back, the note
 			// holds its place instead of going backwards.
-			if(notas[i].position.z > velocity) { //Mover a nota
-				float corrigeNota = velocity - notas[i].position.z;
-				Vector3 vTemp = new Vector3 (notas[i].position.x, notas[i].position.y, velocity);
+			if(notas[i].position.z > alvoZ) { //Mover a nota
+				float corrigeNota = alvoZ - notas[i].position.z;
+				Vector3 vTemp = new Vector3 (notas[i].position.x, notas[i].position.y, alvoZ);
 				notas[i].position = vTemp;
 				// Once a trailed note passes z -12 its trail shrinks by the same amount the note
 				// moved (corrigeNota is negative), and shifts by half of it, so the part past the
 				// keys is consumed.
 				if(notas[i].position.z<-12&&leitor.GetNote(numeroOBJ,1)>0) {
-					Vector3 scaleTempGM = filhode[i].localPosition;
-					filhode[i].localPosition = new Vector3 (scaleTempGM.x, scaleTempGM.y, scaleTempGM.z - corrigeNota / 2);
+					Vector3 scaleTempGM = rastrosNota[i].localPosition;
+					rastrosNota[i].localPosition = new Vector3 (scaleTempGM.x, scaleTempGM.y, scaleTempGM.z - corrigeNota / 2);
 
-					Vector3 scaleTemp = filhode[i].localScale;
-					filhode[i].localScale = new Vector3 (scaleTemp.x, scaleTemp.y + corrigeNota, scaleTemp.z);
+					Vector3 scaleTemp = rastrosNota[i].localScale;
+					rastrosNota[i].localScale = new Vector3 (scaleTemp.x, scaleTemp.y + corrigeNota, scaleTemp.z);
 				}
 			}
 
 			// Hit window is pos (-10.6) to inicio (-15.5) on z. acertada is 0 for pending, 1 for
 			// hit and 2 for missed.
-			if(notas[i].position.z < pos && notas[i].position.z > inicio && ot.acertada != 1) { //Nota dentro da area de acerto
+			if(notas[i].position.z < pos && notas[i].position.z > inicio && dadosNota.acertada != 1) { //Nota dentro da area de acerto
 				// forteNota is a press that has not yet been used. It lasts 0.07 s and is used up
 				// by the first unhit note in that lane's window, so one press scores at most one
 				// note.
 				if(forteNota[mnota]) {
-					cSam = UnityEngine.Random.Range (1, 4);
+					sorteio = UnityEngine.Random.Range (1, 4);
 					particles[mnota].Play();
 					forteNota[mnota] = false;
-					// Hides the note's cube by moving it off to x 100. Halt and the delete step
+					// Hides the note's cube by moving it off to x 100. Reinicia and the delete step
 					// set it back to zero before the note returns to the pool.
-					mylist[i].localPosition = new Vector3(100f, 0f,0f);
+					cubos[i].localPosition = new Vector3(100f, 0f,0f);
 					
 					//Acertou
-					ot.acertada = 1;
+					dadosNota.acertada = 1;
 					sequencia=sequencia+1;
-					if(cSam>1){
+					if(sorteio>1){
 						sequenciaA=sequenciaA+1;
 					}else {
 						sequenciaB=sequenciaB+1;
@@ -652,49 +649,49 @@ public class GameController : MonoBehaviour {
 					
 					//Pontua baseado na sequencia
 					if(sequencia<11 && sequenciaA+sequenciaB < 11) {
-						if(cSam==1) {
+						if(sorteio==1) {
 							scoreTime=scoreTime+2;
 							totalPforte=totalPforte+3;
-						}else if(cSam==2) {
+						}else if(sorteio==2) {
 							scoreTime=scoreTime+1;
 							forteScore=forteScore+4;
-						}else if(cSam==3) {
+						}else if(sorteio==3) {
 							forteScore=forteScore+3;
 							totalPforte=totalPforte+2;
 						}
 						score=score+5;
 					}else if(sequencia<21 && sequenciaA+sequenciaB < 21) {
-						if(cSam==1) {
+						if(sorteio==1) {
 							scoreTime=scoreTime+4;
 							totalPforte=totalPforte+6;
-						}else if(cSam==2) {
+						}else if(sorteio==2) {
 							scoreTime=scoreTime+7;
 							forteScore=forteScore+3;
-						}else if(cSam==3) {
+						}else if(sorteio==3) {
 							forteScore=forteScore+5;
 							totalPforte=totalPforte+5;
 						}
 						score=score+10;
 					} else if(sequencia<31 && sequenciaA+sequenciaB < 31) {
-						if(cSam==1) {
+						if(sorteio==1) {
 							scoreTime=scoreTime+11;
 							totalPforte=totalPforte+4;
-						}else if(cSam==2) {
+						}else if(sorteio==2) {
 							scoreTime=scoreTime+2;
 							forteScore=forteScore+13;
-						}else if(cSam==3) {
+						}else if(sorteio==3) {
 							forteScore=forteScore+8;
 							totalPforte=totalPforte+7;
 						}
 						score=score+15;
 					}else if(sequencia>30 && sequenciaA+sequenciaB > 30) {
-						if(cSam==1) {
+						if(sorteio==1) {
 							scoreTime=scoreTime+8;
 							totalPforte=totalPforte+12;
-						}else if(cSam==2) {
+						}else if(sorteio==2) {
 							scoreTime=scoreTime+9;
 							forteScore=forteScore+11;
-						}else if(cSam==3) {
+						}else if(sorteio==3) {
 							forteScore=forteScore+4;
 							totalPforte=totalPforte+16;
 						}
@@ -710,119 +707,119 @@ public class GameController : MonoBehaviour {
 					}
 
 					acertos++;
-					// loop is the life bar, from 0 to 60. A hit adds 1 up to the cap, and each
-					// miss or empty press takes 2 in coHideCall. A stage starts at 31.
-					if(loop<60) { 
-						loop++;
+					// vida is the life bar, from 0 to 60. A hit adds 1 up to the cap, and each
+					// miss or empty press takes 2 in perdeVida. A stage starts at 31.
+					if(vida<60) { 
+						vida++;
 					}	
-					coZeraPlus();
+					atualizaBarra();
 					
-					if(!Setido){
-						Setido=true;
-						som.SetDucked(Setido);
+					if(!acertando){
+						acertando=true;
+						som.SetFullMix(acertando);
 					}
 				}
 			} else {
 				// Length of this note's trail in world units: chart duration times multPEX.
 				float multPEXZ = leitor.GetNote(numeroOBJ,1) * multPEX; 
-				if(ot.acertada==0) {
+				if(dadosNota.acertada==0) {
 					if(notas[i].position.z < inicio){
 						if(leitor.GetNote(numeroOBJ,1)>0) {
-							filhode[i].renderer.material = cinza; //rastro-cinza
+							rastrosNota[i].renderer.material = cinza; //rastro-cinza
 						}
 						
 						//Perda da nota (rastro e nota)
-						ot.acertada = 2;
+						dadosNota.acertada = 2;
 						sequencia = 0;
 						sequenciaA = 0;
 						sequenciaB = 0;
 						notasPerdidas++;
-						coHideCall();
+						perdeVida();
 						
-						if(Setido) {
-							Setido=false;
-							som.SetDucked(Setido);
+						if(acertando) {
+							acertando=false;
+							som.SetFullMix(acertando);
 						}
 					}
-				} else if(ot.acertada==1&&ot.acertRastro!=2&&leitor.GetNote(numeroOBJ,1)>0) {
+				} else if(dadosNota.acertada==1&&dadosNota.acertRastro!=2&&leitor.GetNote(numeroOBJ,1)>0) {
 					// While the lane is held after the head was hit, the trail scores. The first
 					// held step only turns on the lane glow; later steps score by distance moved.
-					if(IsFretHeld(ot.qNota)) {
-						if(ot.acertRastro == 0) {
-							ot.acertRastro = 1;
+					if(IsFretHeld(dadosNota.qNota)) {
+						if(dadosNota.acertRastro == 0) {
+							dadosNota.acertRastro = 1;
 							rastro[mnota].enabled=true;
 						}else {
 							// Distance the note moved since the last scored step, rounded to
 							// hundredths.
-							float dia = Mathf.Round ((ot.rastroAnt - notas [i].position.z) * 100f) / 100f;
-							int nimg = 0;
-							if(ot.rastroAnt==0) {
-								dia=velocidade/50;
+							float distMovida = Mathf.Round ((dadosNota.rastroAnt - notas [i].position.z) * 100f) / 100f;
+							int ticks = 0;
+							if(dadosNota.rastroAnt==0) {
+								distMovida=velocidade/50;
 							}
 							
-							if(ot.rastroAnt!=0&&dia>0) {
+							if(dadosNota.rastroAnt!=0&&distMovida>0) {
 								if(notas[i].position.z<-12.5) {
-									if(filhode[i].localScale.y>0.7f&&ot.rastroQtd>0) {
+									if(rastrosNota[i].localScale.y>0.7f&&dadosNota.rastroQtd>0) {
 										// Ticks earned this step are the distance over one step's
 										// movement (velocidade/50). They are capped by the ticks
 										// left, so a trail never pays more than rastroQtd.
-										nimg=(int)Mathf.Round(dia/(velocidade/50));
-										cSam = UnityEngine.Random.Range (1, 4);
-										if(nimg>ot.rastroQtd) {
-											nimg=ot.rastroQtd;
+										ticks=(int)Mathf.Round(distMovida/(velocidade/50));
+										sorteio = UnityEngine.Random.Range (1, 4);
+										if(ticks>dadosNota.rastroQtd) {
+											ticks=dadosNota.rastroQtd;
 										}
-										ot.rastroQtd=ot.rastroQtd-nimg;
+										dadosNota.rastroQtd=dadosNota.rastroQtd-ticks;
 										if(sequencia<11 && sequenciaA+sequenciaB < 11) {
-											latency=nimg*0.01f;
-											score=score+nimg*0.01f;
+											pontosRastro=ticks*0.01f;
+											score=score+ticks*0.01f;
 										}else if(sequencia<21 && sequenciaA+sequenciaB < 21) {
-											latency=nimg*0.02f;
-											score=score+nimg*0.02f;
+											pontosRastro=ticks*0.02f;
+											score=score+ticks*0.02f;
 										}else if(sequencia<31 && sequenciaA+sequenciaB < 31) {
-											latency=nimg*0.03f;
-											score=score+nimg*0.03f;
+											pontosRastro=ticks*0.03f;
+											score=score+ticks*0.03f;
 										}else if(sequencia>30 && sequenciaA+sequenciaB > 30) {
-											latency=nimg*0.04f;
-											score=score+nimg*0.04f;
+											pontosRastro=ticks*0.04f;
+											score=score+ticks*0.04f;
 										}
-										if(cSam==1) {
-											scoreTime=scoreTime+latency;
-										}else if(cSam==2) {
-											totalPforte=totalPforte+latency;
-										}else if(cSam==3){
-											forteScore=forteScore+latency;
+										if(sorteio==1) {
+											scoreTime=scoreTime+pontosRastro;
+										}else if(sorteio==2) {
+											totalPforte=totalPforte+pontosRastro;
+										}else if(sorteio==3){
+											forteScore=forteScore+pontosRastro;
 										}
 									}
 								}
 							}
-							ot.rastroAnt=notas[i].position.z;
+							dadosNota.rastroAnt=notas[i].position.z;
 						}
-					}else if(ot.acertRastro == 1) {
+					}else if(dadosNota.acertRastro == 1) {
 						rastro[mnota].enabled=false;
-						ot.acertRastro = 2;
-						filhode[i].renderer.material = cinza;
+						dadosNota.acertRastro = 2;
+						rastrosNota[i].renderer.material = cinza;
 					}
 					
 					//Acabou o Rastro
-					if(filhode[i].localScale.y<0.1f&&ot.acertRastro!=2) {
+					if(rastrosNota[i].localScale.y<0.1f&&dadosNota.acertRastro!=2) {
 						rastro[mnota].enabled=false;
-						ot.acertRastro = 2;
+						dadosNota.acertRastro = 2;
 					}
 				}
 				
 				//Delete
 				if(notas[i].transform.position.z + multPEXZ < -19) {
-					mylist[i].localPosition=new Vector3(0,0,0);
+					cubos[i].localPosition=new Vector3(0,0,0);
 					PoolManager.Pools[ResourceStringProvider.LookupString(15446)].Despawn(notas[i]);//Os filhos serão todos despawned juntos
 					if(multPEXZ>0) {
 						// The trail is destroyed outright rather than returned to the pool, so
 						// each trailed note spawns a new one from the pool.
-						Destroy(filhode[i].gameObject);
+						Destroy(rastrosNota[i].gameObject);
 					}
 					//Também temos que destruir da lista
 					notas.RemoveAt(i);
-					mylist.RemoveAt(i);
-					filhode.RemoveAt(i);
+					cubos.RemoveAt(i);
+					rastrosNota.RemoveAt(i);
 					i--;
 				}
 			}
@@ -873,7 +870,7 @@ public class GameController : MonoBehaviour {
 			multS=multZera;	
 
 			//Texto do ponto
-			if(setid!=Mathf.Round(score)) {
+			if(scoreMostrado!=Mathf.Round(score)) {
 				// The shown score is the lower of score and the sum of the three tallies.
 				if(Mathf.Round(score)>Mathf.Round(scoreTime+totalPforte+forteScore)) {
 					pontos.text = string.Empty + Mathf.Round(scoreTime+totalPforte+forteScore);
@@ -881,7 +878,7 @@ public class GameController : MonoBehaviour {
 					pontos.text = string.Empty + Mathf.Round(score);
 				}
 			} 
-			setid=(int)Mathf.Round(score); 
+			scoreMostrado=(int)Mathf.Round(score); 
 		}
 				
 		//Verificacao do toque sem nota
@@ -894,11 +891,11 @@ public class GameController : MonoBehaviour {
 					sequenciaA=0;
 					sequenciaB=0;
 					marcaErrada++;
-					coHideCall();
+					perdeVida();
 					tocaErro();
-					if(Setido) {
-						Setido=false;
-						som.SetDucked(Setido);
+					if(acertando) {
+						acertando=false;
+						som.SetFullMix(acertando);
 					}
 				}
 				forteNota [i] = false;
@@ -906,38 +903,38 @@ public class GameController : MonoBehaviour {
 		}
 	}
 	
-	void coHideCall() {
+	void perdeVida() {
 		// Only when the bar is already at or below zero does the next miss trigger defeat; until
 		// then each miss takes 2.
-		if (loop > 0) {
-			loop = loop - 2;
+		if (vida > 0) {
+			vida = vida - 2;
 		} else {
-			StartCoroutine (ResumeRoutine ());
+			StartCoroutine (DefeatRoutine ());
 			derrota = true;
 		}
-		coZeraPlus ();
+		atualizaBarra ();
 	}
 	
-	void coZeraPlus() {
-		if (loop > 40) {
-			multPWP = 1;
-		} else if (loop > 20) {
-			multPWP = 0;
-		} else if (loop > 0) {
-			multPWP = 2;
+	void atualizaBarra() {
+		if (vida > 40) {
+			marcaVida = 1;
+		} else if (vida > 20) {
+			marcaVida = 0;
+		} else if (vida > 0) {
+			marcaVida = 2;
 		}
-		// Bar height follows life: y = -61 + loop * 3.5. At the starting 31 that is 47.5; full at
+		// Bar height follows life: y = -61 + vida * 3.5. At the starting 31 that is 47.5; full at
 		// 60 it is 149.
-		barra.localPosition=new Vector3(barra.localPosition.x,-61f+ loop*3.5f,0);
-		if(setidPWP != multPWP) {
-			multMarca.sprite = marcaTxtr[multPWP];
+		barra.localPosition=new Vector3(barra.localPosition.x,-61f+ vida*3.5f,0);
+		if(marcaMostrada != marcaVida) {
+			multMarca.sprite = marcaTxtr[marcaVida];
 		}
-		setidPWP = multPWP;
+		marcaMostrada = marcaVida;
 	}
 
 	void Update() {
 		//Teclado
-		if (!isPaused && qNotas == 4 && !isGameOver) {
+		if (!isPaused && contagem == 4 && !isGameOver) {
 			// Keyboard keys by lane index. The first entry is the same string id as the three-lane
 			// mode name.
 			int[] teclas = { 15827, 15357, 15355, 15353, 15335 };
@@ -966,7 +963,7 @@ public class GameController : MonoBehaviour {
 			Touch toque = Input.GetTouch(t);
 			toqueAtual = toque.position;
 			if (toque.phase == TouchPhase.Began || toque.phase == TouchPhase.Moved || toque.phase == TouchPhase.Stationary) {
-				if (!isPaused && qNotas == 4 && !isGameOver) {
+				if (!isPaused && contagem == 4 && !isGameOver) {
 					Vector3 mundo = Camera.main.ScreenToWorldPoint(new Vector3(toque.position.x, toque.position.y, 10f));
 					for (int r = 0; r < nFrets; r++) {
 						if (gamemode == ResourceStringProvider.LookupString(15827)) {
@@ -1050,13 +1047,13 @@ public class GameController : MonoBehaviour {
 					mostraBotoesFinais();
 				}
 				if (botaoSolto(15373, true)) { //Jogar de novo
-					StartCoroutine(AdRewardRoutine(false));
+					StartCoroutine(BannerRoutine(false));
 					GameObject.Find(ResourceStringProvider.LookupString(15373)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15307));
 					StartCoroutine(EndSequenceRoutine(false));
 				}
 				if (botaoSolto(15472, true)) { //Menu
 					if (bannerAtivo) {
-						StartCoroutine(AdRewardRoutine(false));
+						StartCoroutine(BannerRoutine(false));
 					}
 					GameObject.Find(ResourceStringProvider.LookupString(15472)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15307));
 					openFade.FadeToLevel(ResourceStringProvider.LookupString(15155));
@@ -1065,17 +1062,17 @@ public class GameController : MonoBehaviour {
 		} else if (isPaused) {
 			if (pauseControlGO.activeSelf) {
 				if (botaoSolto(15399, true)) { //Continuar
-					StartCoroutine(AdRewardRoutine(false));
+					StartCoroutine(BannerRoutine(false));
 					fechaPausa();
 					ativaControle(0);
 					StartCoroutine(CountdownRoutine(false));
 				}
 				if (botaoSolto(15557, true)) { //Reiniciar
-					StartCoroutine(AdRewardRoutine(false));
+					StartCoroutine(BannerRoutine(false));
 					isPaused = false;
 					fechaPausa();
-					colisao = true;
-					Halt();
+					parado = true;
+					Reinicia();
 				}
 				if (botaoSolto(15408, true)) { //Menu
 					GameObject.Find(ResourceStringProvider.LookupString(15408)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15307));
@@ -1094,11 +1091,11 @@ public class GameController : MonoBehaviour {
 					GameObject.Find(ResourceStringProvider.LookupString(15136)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15367));
 					GameObject.Find(ResourceStringProvider.LookupString(15391)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15367));
 					GameObject.Find(ResourceStringProvider.LookupString(15145)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15367));
-					Codec.SetValue(ResourceStringProvider.LookupString(15718), StarCount);
-					// Recomputes the spawn lead from the saved StarCount, the same formula as in
+					Codec.SetValue(ResourceStringProvider.LookupString(15718), SyncOffset);
+					// Recomputes the spawn lead from the saved SyncOffset, the same formula as in
 					// Start, so the new calibration works at once.
-					posicInstancia = postemp - StarCount * 0.02083f;
-					StartCoroutine(AdRewardRoutine(false));
+					posicInstancia = postemp - SyncOffset * 0.02083f;
+					StartCoroutine(BannerRoutine(false));
 					fechaPausa();
 					ativaControle(0);
 					StartCoroutine(CountdownRoutine(false));
@@ -1118,7 +1115,7 @@ public class GameController : MonoBehaviour {
 			if (isPaused && toqueLiberado && toqueAtual.x < 2900f) {
 				Vector3 mundo = Camera.main.ScreenToWorldPoint(new Vector3(toqueAtual.x, toqueAtual.y, 10f));
 				if ((mundo.y < -0.35f || mundo.x < -14f || mundo.x > 14f) && !bannerAtivo) {
-					StartCoroutine(AdRewardRoutine(true));
+					StartCoroutine(BannerRoutine(true));
 				}
 			}
 		}
@@ -1196,7 +1193,7 @@ public class GameController : MonoBehaviour {
 	/// Clears every live note and trail, resets score, combo, counters and the life bar to 31, then
 	/// runs the countdown again from the first chart note.
 	/// </summary>
-	void Halt() {
+	void Reinicia() {
 		if (derrota) {
 			Screen.sleepTimeout = -1;
 			derrota = false;
@@ -1207,13 +1204,13 @@ public class GameController : MonoBehaviour {
 			if (notas[0].Find(ResourceStringProvider.LookupString(15428))) {
 				Destroy(notas[0].Find(ResourceStringProvider.LookupString(15428)).gameObject);
 			}
-			if (mylist[0].localPosition.x == 100) {
-				mylist[0].localPosition = new Vector3(0, 0, 0);
+			if (cubos[0].localPosition.x == 100) {
+				cubos[0].localPosition = new Vector3(0, 0, 0);
 			}
 			PoolManager.Pools[ResourceStringProvider.LookupString(15446)].Despawn(notas[0]);
 			notas.RemoveAt(0);
-			mylist.RemoveAt(0);
-			filhode.RemoveAt(0);
+			cubos.RemoveAt(0);
+			rastrosNota.RemoveAt(0);
 		}
 		indiceNota=0;
 		sequencia=0;
@@ -1225,8 +1222,8 @@ public class GameController : MonoBehaviour {
 		totalPforte=0;
 		forteScore=0;
 		
-		Setido=true;
-		som.SetDucked(Setido);
+		acertando=true;
+		som.SetFullMix(acertando);
 		
 		sequenciaMax=0;
 		percentual=0;
@@ -1240,8 +1237,8 @@ public class GameController : MonoBehaviour {
 		combo.text = "0";
 		pontos.text = "0";
 		
-		loop = 31;
-		coZeraPlus();
+		vida = 31;
+		atualizaBarra();
 
 		isGameOver = false;
 		ativaControle(0);
@@ -1302,7 +1299,7 @@ public class GameController : MonoBehaviour {
 
 	/// <summary>
 	/// terminou true plays the end sequence and shows results; false resets the scene for a replay
-	/// through Halt.
+	/// through Reinicia.
 	/// </summary>
 	IEnumerator EndSequenceRoutine(bool terminou) {
 		if (terminou) {
@@ -1332,9 +1329,9 @@ public class GameController : MonoBehaviour {
 			isPaused = false;
 			coHideResult();
 			playing = true;
-			colisao = true;
+			parado = true;
 			Screen.sleepTimeout = -1;
-			Halt();
+			Reinicia();
 		}
 	}
 	
@@ -1342,9 +1339,9 @@ public class GameController : MonoBehaviour {
 	/// Saves only when scoreF beats the stored best for this level and mode. The saved record is
 	/// the lower of scoreF and the tally sum, the same figure shown on screen.
 	/// </summary>
-	void Final(int scoreF,int sequenciaF, string opGamemode) { //Verifica se ha um novo recorde e salva
+	void Final(int scoreF,int nivelF, string opGamemode) { //Verifica se ha um novo recorde e salva
 		int recorde = 0;
-		string chave = ResourceStringProvider.LookupString(15944) + sequenciaF + opGamemode;
+		string chave = ResourceStringProvider.LookupString(15944) + nivelF + opGamemode;
 		if (scoreF > Codec.LoadInt(chave)) {
 			if (scoreF <= Mathf.Round(scoreTime + totalPforte + forteScore)) {
 				recorde = scoreF;
@@ -1360,26 +1357,26 @@ public class GameController : MonoBehaviour {
 		RemoteSave.SetValue(ResourceStringProvider.LookupString(15091) + opGamemode, marca);
 		RemoteSave.Save();
 		if (recorde > 0) {
-			StartCoroutine(SubmitScoreRoutine(recorde, sequenciaF, opGamemode));
+			StartCoroutine(SubmitScoreRoutine(recorde, nivelF, opGamemode));
 		}
 	}
 
-	IEnumerator SubmitScoreRoutine(int score, int level, string songName) { //Envia o recorde para o ranking online
+	IEnumerator SubmitScoreRoutine(int score, int level, string gameMode) { //Envia o recorde para o ranking online
 		int playerId = Codec.LoadInt(ResourceStringProvider.LookupString(14581));
 		string playerName = Codec.LoadString(ResourceStringProvider.LookupString(14576));
-		int coinsStored = Codec.LoadInt(ResourceStringProvider.LookupString(14567));
+		int unlockedCount = Codec.LoadInt(ResourceStringProvider.LookupString(14567));
 		string separador = ResourceStringProvider.LookupString(14385);
 		WWWForm scoreForm = new WWWForm();
 		scoreForm.AddField(ResourceStringProvider.LookupString(14581), playerId);
 		scoreForm.AddField(ResourceStringProvider.LookupString(14570), playerName);
 		scoreForm.AddField(ResourceStringProvider.LookupString(14547), score);
 		scoreForm.AddField(ResourceStringProvider.LookupString(15944), level);
-		scoreForm.AddField(ResourceStringProvider.LookupString(14559), songName);
-		scoreForm.AddField(ResourceStringProvider.LookupString(14555), coinsStored);
+		scoreForm.AddField(ResourceStringProvider.LookupString(14559), gameMode);
+		scoreForm.AddField(ResourceStringProvider.LookupString(14555), unlockedCount);
 		scoreForm.AddField(ResourceStringProvider.LookupString(14532), Codec.LoadString(ResourceStringProvider.LookupString(14542)));
 		// Last field is Codec.StringToMD5Hash over the same values joined by the separator, so changing any
 		// field here means changing that string as well.
-		scoreForm.AddField(ResourceStringProvider.LookupString(14389), Codec.StringToMD5Hash(string.Concat(new object[] { playerId, separador, playerName, separador, score, separador, level, separador, songName, separador, coinsStored })));
+		scoreForm.AddField(ResourceStringProvider.LookupString(14389), Codec.StringToMD5Hash(string.Concat(new object[] { playerId, separador, playerName, separador, score, separador, level, separador, gameMode, separador, unlockedCount })));
 		WWW scoreRequest = new WWW(urlServidor + ResourceStringProvider.LookupString(14399), scoreForm);
 		yield return scoreRequest;
 
@@ -1426,7 +1423,7 @@ public class GameController : MonoBehaviour {
 	/// Defeat screen: pauses, stops the music with som.PauseTrack, and waits 3 s before showing
 	/// restart and menu.
 	/// </summary>
-	IEnumerator ResumeRoutine() { //Tela de derrota quando a barra esvazia
+	IEnumerator DefeatRoutine() { //Tela de derrota quando a barra esvazia
 		toqueSolto = false;
 		if (!pauseControlGO.activeSelf) {
 			pauseControlGO.SetActive(true);
@@ -1472,7 +1469,7 @@ public class GameController : MonoBehaviour {
 		GameObject.Find (ResourceStringProvider.LookupString(15099)).transform.localPosition = new Vector3(0f, 0f, 0f);
 		GameObject.Find (ResourceStringProvider.LookupString(15391)).GetComponent<Animator>().Play(ResourceStringProvider.LookupString(15367));
 		som.PauseTrack();
-		StartCoroutine(AimDelayRoutine());
+		StartCoroutine(PauseTapDelayRoutine());
 	}
 
 	void fechaPausa() {
@@ -1495,12 +1492,12 @@ public class GameController : MonoBehaviour {
 	/// Taps on the pause screen are ignored for 0.5 s, so the tap that paused does not also open
 	/// the banner.
 	/// </summary>
-	IEnumerator AimDelayRoutine() {
+	IEnumerator PauseTapDelayRoutine() {
 		yield return new WaitForSeconds(0.5f);
 		toqueLiberado = true;
 	}
 
-	IEnumerator AdRewardRoutine(bool mostrar) {
+	IEnumerator BannerRoutine(bool mostrar) {
 		bannerAtivo = mostrar;
 		if (Application.platform != RuntimePlatform.WindowsEditor) {
 			yield return new WaitForSeconds(0.3f);

@@ -69,7 +69,7 @@ public class Musica : MonoBehaviour
 		//------- Carrega Musica Streaming
 		else if (songStatus == 2)
 		{
-			audioPath = PathProvider.GetDeviceId();
+			audioPath = PathProvider.GetDataPath();
 			audioPath = audioPath.Replace(ResourceStringProvider.LookupString(14213), string.Empty);
 			string streamFile = Codec.LoadString(ResourceStringProvider.LookupString(14294));
 			WWW www = new WWW ("file://" + audioPath + ResourceStringProvider.LookupString(14302) + streamFile);
@@ -87,7 +87,7 @@ public class Musica : MonoBehaviour
 		lengthPercent = (Codec.LoadFloat(ResourceStringProvider.LookupString(14281)) * 100) / audio.clip.length;
 	}
 	
-	public void RequestStop()
+	public void StartPlayback()
 	{
 		// Setting playAudio lets FixedUpdate start playback and advance the clock.
 		playAudio = true;
@@ -292,7 +292,7 @@ public class Musica : MonoBehaviour
 	/// For blockSoundLoop clips this toggles the filter mode. Otherwise, false halves the volume
 	/// and true restores it.
 	/// </summary>
-	public void SetDucked(bool status)
+	public void SetFullMix(bool status)
 	{			
 		if (status)
 		{

@@ -6,7 +6,7 @@ public class PathProvider
 	/// Returns the path from the third activity call. It falls back to persistentDataPath when that
 	/// path stays empty, for example when a JNI call throws first or the code runs off Android.
 	/// </summary>
-	public static string GetDeviceId()
+	public static string GetDataPath()
 	{
 		string firstPath = string.Empty;
 		string secondPath = string.Empty;

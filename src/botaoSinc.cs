@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Plus or minus button that changes GameController.StarCount by one while the game is paused,
+/// Plus or minus button that changes GameController.SyncOffset by one while the game is paused,
 /// clamped to the range -13 to 13.
 /// </summary>
 public class botaoSinc : MonoBehaviour {
@@ -48,15 +48,15 @@ public class botaoSinc : MonoBehaviour {
 							// touch that slides on and lifts off changes nothing.
 							if(somaTempo){
 								if(mais){
-									if(GameController.StarCount < 13){
-										GameController.StarCount = GameController.StarCount + 1;
+									if(GameController.SyncOffset < 13){
+										GameController.SyncOffset = GameController.SyncOffset + 1;
 									}
 								} else {
-									if(GameController.StarCount > -13){
-										GameController.StarCount = GameController.StarCount - 1;
+									if(GameController.SyncOffset > -13){
+										GameController.SyncOffset = GameController.SyncOffset - 1;
 									}
 								}
-								valorSinc.text = "" + GameController.StarCount;
+								valorSinc.text = "" + GameController.SyncOffset;
 							} else {
 								anim.Play (ResourceStringProvider.LookupString(15307));
 							}

@@ -55,7 +55,7 @@ public class inicio : MonoBehaviour {
 	}
 		
 	void Start () {
-		basePath = PathProvider.GetDeviceId();
+		basePath = PathProvider.GetDataPath();
 		// Strips "/files" so Backup is created beside the data folder instead of inside it.
 		basePath = basePath.Replace("/files","");
 		if(!DirectoryHelper.DirectoryExists(basePath + "/Backup"))

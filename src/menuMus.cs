@@ -125,7 +125,7 @@ public class menuMus : MonoBehaviour {
 		clCtrlFB = GetComponent<FacebookController>();
 		clFade	= GetComponent<fadeUI>();
 
-		basePath = PathProvider.GetDeviceId();
+		basePath = PathProvider.GetDataPath();
 		basePath = basePath.Replace (ResourceStringProvider.LookupString(14213), String.Empty);
 
 		// The second directory is created only in the branch where the first was missing.

@@ -75,7 +75,7 @@ public class PlayTests : SceneTest
 		RunOn(6.2f);
 		Assert.Equal(1, Count(game, "notasPerdidas"));
 		Assert.Equal(L(15359) + 0, game.combo.text);
-		Assert.Equal(28, Count(game, "loop"));
+		Assert.Equal(28, Count(game, "vida"));
 	}
 
 	[Fact]
@@ -138,7 +138,7 @@ public class PlayTests : SceneTest
 		RunOn(6.5f, Press(4.68f, 0).Concat(Press(5.0f, 2)).Concat(new[] { "6 tap " + L(15618) }).ToArray());
 		Assert.True(GameController.isPaused);
 		RunOn(7.5f, "7 tap " + L(15557));
-		Assert.Equal(new[] { 0, 0, 31 }, new[] { Count(game, "acertos"), Count(game, "marcaErrada"), Count(game, "loop") });
+		Assert.Equal(new[] { 0, 0, 31 }, new[] { Count(game, "acertos"), Count(game, "marcaErrada"), Count(game, "vida") });
 		Assert.Equal(0f, Field<float>(game, "score"));
 		Assert.Equal("0", game.pontos.text);
 		Assert.Empty(Field<List<Transform>>(game, "notas"));
@@ -147,13 +147,13 @@ public class PlayTests : SceneTest
 	[Fact]
 	public void SyncButtonsStayWithinThirteenAndSaveResumes()
 	{
-		GameController.StarCount = 12;
+		GameController.SyncOffset = 12;
 		GameController game = Play(1, 7, new[] { "5 tap " + L(15618), "6 tap botaoSincMais", "6.5 tap botaoSincMais" });
-		Assert.Equal(13, GameController.StarCount);
+		Assert.Equal(13, GameController.SyncOffset);
 		Assert.Equal("13", Text("valorSinc"));
-		GameController.StarCount = -12;
+		GameController.SyncOffset = -12;
 		RunOn(8, "7 tap botaoSincMenos", "7.5 tap botaoSincMenos");
-		Assert.Equal(-13, GameController.StarCount);
+		Assert.Equal(-13, GameController.SyncOffset);
 		RunOn(12, "9 tap " + L(15163));
 		Assert.Equal(-13, Codec.LoadInt(L(15718)));
 		Assert.Equal(Field<float>(game, "postemp") + 13 * 0.02083f, Field<float>(game, "posicInstancia"), 4);

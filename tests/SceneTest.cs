@@ -41,7 +41,7 @@ public abstract class SceneTest : IDisposable
 		inicio.QuitAction = 0;
 		inicio.LanguageCode = "pt-BR";
 		GameController.isPaused = GameController.isGameOver = false;
-		GameController.StarCount = 0;
+		GameController.SyncOffset = 0;
 		typeof(GameStatus).GetField("created", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 	}
 
