@@ -66,7 +66,7 @@ public class menuMus : MonoBehaviour {
 	private string remoteSaveVersion = string.Empty;
 	private bool listLoaded;
 	private bool menuReady;
-	private string appId = ResourceStringProvider.LookupString(15825);
+	private string language = ResourceStringProvider.LookupString(15825);
 	private int listMode;
 	public GameObject adMob;
 	private string lastRankKey = "0";
@@ -99,9 +99,9 @@ public class menuMus : MonoBehaviour {
 
 	void Start() {
 
-		appId	= PlayerPrefs.GetString(ResourceStringProvider.LookupString(15812));
+		language	= PlayerPrefs.GetString(ResourceStringProvider.LookupString(15812));
 
-		ApplyLanguage(appId);
+		ApplyLanguage(language);
 
 		Screen.autorotateToLandscapeLeft = true;
 		Screen.autorotateToLandscapeRight = true;
@@ -411,9 +411,9 @@ public class menuMus : MonoBehaviour {
 								// shown in red instead of a score.
 								if (mmfiles.Length == 0) {
 									string placeholder = ResourceStringProvider.LookupString(12534);
-									if (appId == ResourceStringProvider.LookupString(15069)) {
+									if (language == ResourceStringProvider.LookupString(15069)) {
 										placeholder = ResourceStringProvider.LookupString(12437);
-									} else if (appId == ResourceStringProvider.LookupString(15284)) {
+									} else if (language == ResourceStringProvider.LookupString(15284)) {
 										placeholder = ResourceStringProvider.LookupString(12420);
 									}
 
@@ -562,7 +562,7 @@ public class menuMus : MonoBehaviour {
 		// Every 5 hours, while logged in, the Facebook data refresh runs. Otherwise the song list
 		// is refreshed about once an hour. Hours are truncated, so the 5-hour check first passes
 		// at 6 hours.
-		TimeSpan attTime = System.DateTime.UtcNow - (DateTime)attFB;
+		TimeSpan attTime = System.DateTime.UtcNow - attFB;
 
 		if  ((int)attTime.TotalHours > 5) {
 			attFB = System.DateTime.UtcNow;
@@ -572,7 +572,7 @@ public class menuMus : MonoBehaviour {
 				clCtrlFB.jogData();
 			}
 		} else {
-			TimeSpan movTime = System.DateTime.UtcNow - (DateTime)lastListRefresh;
+			TimeSpan movTime = System.DateTime.UtcNow - lastListRefresh;
 
 			int intMovTime = (int)movTime.TotalHours;
 			
@@ -634,13 +634,13 @@ public class menuMus : MonoBehaviour {
 				scrollDelta = touch.deltaPosition.y;
 				scrollSpeed = 0.06f;
 				
-				touchPos = (Vector3)touch.position;
+				touchPos = touch.position;
 				
 				touchBegan = false;
 				touchEnded = false;
 				
 				if(touch.phase == TouchPhase.Began ){
-					touchStart = (Vector3)touchPos;
+					touchStart = touchPos;
 					touchBegan = true;
 					touchStartY = transform.position.y;
 				}
@@ -769,9 +769,9 @@ public class menuMus : MonoBehaviour {
 									// list input while the message popup is open.
 									selectedSong = -1;
 									GameObject.Find(ResourceStringProvider.LookupString(12383)).guiText.text = ResourceStringProvider.LookupString(12377);
-									if (appId == ResourceStringProvider.LookupString(15069)) {
+									if (language == ResourceStringProvider.LookupString(15069)) {
 										GameObject.Find(ResourceStringProvider.LookupString(12383)).guiText.text = ResourceStringProvider.LookupString(12164);
-									} else if (appId == ResourceStringProvider.LookupString(15284)) {
+									} else if (language == ResourceStringProvider.LookupString(15284)) {
 										GameObject.Find(ResourceStringProvider.LookupString(12383)).guiText.text = ResourceStringProvider.LookupString(12236);
 									}
 
@@ -800,7 +800,7 @@ public class menuMus : MonoBehaviour {
 								touchStart = new Vector3 (1000, 1000, 0);
 								touchEnded = true;
 								listMode = 1;
-								StartCoroutine(loadCrossLoad(listMode));
+								StartCoroutine(changeListMode(listMode));
 							}
 						}
 						if (GameObject.Find(ResourceStringProvider.LookupString(12117)).guiTexture.HitTest(touchStart)) {   
@@ -815,7 +815,7 @@ public class menuMus : MonoBehaviour {
 								touchStart = new Vector3 (1000, 1000, 0);
 								touchEnded = true;
 								listMode = 2;
-								StartCoroutine(loadCrossLoad(listMode));
+								StartCoroutine(changeListMode(listMode));
 							}
 						}
 					}
@@ -980,7 +980,7 @@ public class menuMus : MonoBehaviour {
 						}					
 						
 						if (tapReleased) {
-							Application.OpenURL(ResourceStringProvider.LookupString(11835) + appId);
+							Application.OpenURL(ResourceStringProvider.LookupString(11835) + language);
 
 							StartCoroutine(unloadSongPanel(false));
 						}
@@ -1079,7 +1079,7 @@ public class menuMus : MonoBehaviour {
 		BuildList(true);
 	}
 	
-	private IEnumerator loadCrossLoad(int mode){
+	private IEnumerator changeListMode(int mode){
 		GameObject.Find (ResourceStringProvider.LookupString (12130)).GetComponent<Animator>().Play (ResourceStringProvider.LookupString (15561));
 		GameObject.Find (ResourceStringProvider.LookupString (12117)).GetComponent<Animator>().Play (ResourceStringProvider.LookupString (15561));
 		
@@ -1173,9 +1173,9 @@ public class menuMus : MonoBehaviour {
 		// will report an error.
 		if (reachability == ResourceStringProvider.LookupString(11427)) {
 			message = ResourceStringProvider.LookupString(9806);
-			if (appId == ResourceStringProvider.LookupString(15069)) {
+			if (language == ResourceStringProvider.LookupString(15069)) {
 				message = ResourceStringProvider.LookupString(11103);
-			} else if (appId == ResourceStringProvider.LookupString(15284)) {
+			} else if (language == ResourceStringProvider.LookupString(15284)) {
 				message = ResourceStringProvider.LookupString(10307);
 			}
 			GameObject.Find(ResourceStringProvider.LookupString(11094)).guiText.text = message;
@@ -1185,16 +1185,16 @@ public class menuMus : MonoBehaviour {
 
 		if (mode == 1) {
 			message = ResourceStringProvider.LookupString(9695);
-			if (appId == ResourceStringProvider.LookupString(15069)) {
+			if (language == ResourceStringProvider.LookupString(15069)) {
 				message = ResourceStringProvider.LookupString(11262);
-			} else if (appId == ResourceStringProvider.LookupString(15284)) {
+			} else if (language == ResourceStringProvider.LookupString(15284)) {
 				message = ResourceStringProvider.LookupString(10442);
 			}
 		} else if (mode == 2) {
 			message = ResourceStringProvider.LookupString(9520);
-			if (appId == ResourceStringProvider.LookupString(15069)) {
+			if (language == ResourceStringProvider.LookupString(15069)) {
 				message = ResourceStringProvider.LookupString(9499);
-			} else if (appId == ResourceStringProvider.LookupString(15284)) {
+			} else if (language == ResourceStringProvider.LookupString(15284)) {
 				message = ResourceStringProvider.LookupString(9572);
 			}
 		}
@@ -1382,16 +1382,16 @@ public class menuMus : MonoBehaviour {
 		if (errorType == 1) {
 			strName = ResourceStringProvider.LookupString(11875);
 
-			if (appId == ResourceStringProvider.LookupString(15069)) {
+			if (language == ResourceStringProvider.LookupString(15069)) {
 				strName = ResourceStringProvider.LookupString(11693);
-			} else if (appId == ResourceStringProvider.LookupString(15284)) {
+			} else if (language == ResourceStringProvider.LookupString(15284)) {
 				strName = ResourceStringProvider.LookupString(11734);
 			}
 		}else if(errorType == 2) {
 			strName = ResourceStringProvider.LookupString(11536);
-			if (appId == ResourceStringProvider.LookupString(15069)) {
+			if (language == ResourceStringProvider.LookupString(15069)) {
 				strName = ResourceStringProvider.LookupString(11536);
-			} else if (appId == ResourceStringProvider.LookupString(15284)) {
+			} else if (language == ResourceStringProvider.LookupString(15284)) {
 				strName = ResourceStringProvider.LookupString(11629);
 			}
 		}
@@ -1439,9 +1439,9 @@ public class menuMus : MonoBehaviour {
 			if (mmfiles.Length == 0) {
 				string placeholder = ResourceStringProvider.LookupString(11404);
 
-				if (appId == ResourceStringProvider.LookupString(15069)) {
+				if (language == ResourceStringProvider.LookupString(15069)) {
 					placeholder = ResourceStringProvider.LookupString(11463);
-				} else if (appId == ResourceStringProvider.LookupString(15284)) {
+				} else if (language == ResourceStringProvider.LookupString(15284)) {
 					placeholder = ResourceStringProvider.LookupString(11295);
 				}
 
@@ -1561,13 +1561,13 @@ public class menuMus : MonoBehaviour {
 			// button uses `selectedSong`.
 			StartCoroutine(unloadSongPanel(true));
 
-			StartCoroutine(RankLd(songKey, false));
+			StartCoroutine(LoadRank(songKey, false));
 		} else {
 			PlaySong();
 		}
 	}
 	
-	private IEnumerator RankLd(string songKey, bool forceRefresh) {
+	private IEnumerator LoadRank(string songKey, bool forceRefresh) {
 		ScrollRect scroll = GameObject.Find(ResourceStringProvider.LookupString(9277)).GetComponent<ScrollRect>();
 		scroll.vertical = true;
 
@@ -1597,7 +1597,7 @@ public class menuMus : MonoBehaviour {
 			GameObject.Find(ResourceStringProvider.LookupString(10608)).GetComponent<UnityEngine.UI.Text>().enabled = true;
 			refreshRankButton.GetComponentInParent<UnityEngine.UI.Image>().enabled = false;
 
-			// `currentRankKey` is set before any photo load starts. `loadMusData` compares against
+			// `currentRankKey` is set before any photo load starts. `loadFriendPhoto` compares against
 			// it so it won't paint a photo from an earlier song's list.
 			currentRankKey = songKey;
 
@@ -1606,7 +1606,7 @@ public class menuMus : MonoBehaviour {
 			string cacheDirectory = Application.persistentDataPath + ResourceStringProvider.LookupString(14412);
 
 			int localScore = RemoteSave.LoadInt(ResourceStringProvider.LookupString(15944) + songKey + scoreSuffix);
-			int userScore = Codec.LoadInt (ResourceStringProvider.LookupString(14581));
+			int playerId = Codec.LoadInt (ResourceStringProvider.LookupString(14581));
 
 			// Every existing row is hidden and its photo reset before reloading. Rows that
 			// reappear get scale 0.85 again below, and the rest are destroyed.
@@ -1615,31 +1615,31 @@ public class menuMus : MonoBehaviour {
 				GameObject.Find(ResourceStringProvider.LookupString(9256) + q + ResourceStringProvider.LookupString(9232)).GetComponent<UnityEngine.UI.RawImage>().texture = rankFoto;
 			}
 
-			int playCount = GameStatus.GetCacheAgeMinutes (songKey);
+			int cacheAge = GameStatus.GetCacheAgeMinutes (songKey);
 			
-			// The cached leaderboard is used only while the count from
-			// `GameStatus.GetCacheAgeMinutes` is under 1440 and the caller did not force a refresh.
-			// Above 10, the refresh button is shown so the player can request fresh data.
-			if (playCount < 1440 && !forceRefresh && FileHelper.FileExists (cacheDirectory + cacheFileName + ResourceStringProvider.LookupString(15780))) {
+			// The cached leaderboard is used only while its age from
+			// `GameStatus.GetCacheAgeMinutes` is under 1440 minutes and the caller did not force a
+			// refresh. Above 10, the refresh button is shown so the player can request fresh data.
+			if (cacheAge < 1440 && !forceRefresh && FileHelper.FileExists (cacheDirectory + cacheFileName + ResourceStringProvider.LookupString(15780))) {
 				response = FileHelper.ReadAllText (cacheDirectory + cacheFileName + ResourceStringProvider.LookupString(15780));
 
-				if (playCount > 10) {
+				if (cacheAge > 10) {
 					refreshRankButton.GetComponentInParent<UnityEngine.UI.Image>().enabled = true;
 				}			
 			}
 			
 			// An empty response here means there was no usable cache, so the server is asked, with
-			// the player's score text as a field.
+			// the friends' ids, or the player's own id, as a field.
 			if (response == string.Empty) {
-				string scoreText = GameStatus.JoinFriendKeys();
+				string friendIds = GameStatus.JoinFriendKeys();
 				
-				if (scoreText == string.Empty) {
-					scoreText = string.Empty + userScore;
+				if (friendIds == string.Empty) {
+					friendIds = string.Empty + playerId;
 				}
 				
 				WWWForm form = new WWWForm();
 				form.AddField (ResourceStringProvider.LookupString(14336), songKey);
-				form.AddField (ResourceStringProvider.LookupString(14455), scoreText);
+				form.AddField (ResourceStringProvider.LookupString(14455), friendIds);
 				
 				WWW request = new WWW (serverUrl + ResourceStringProvider.LookupString(14461), form);
 				
@@ -1654,7 +1654,7 @@ public class menuMus : MonoBehaviour {
 					if (FileHelper.FileExists (cacheDirectory + cacheFileName + ResourceStringProvider.LookupString(15780))) {
 						response = FileHelper.ReadAllText (cacheDirectory + cacheFileName + ResourceStringProvider.LookupString(15780));
 					}else{
-						response = userScore + ResourceStringProvider.LookupString(14385) + localScore;
+						response = playerId + ResourceStringProvider.LookupString(14385) + localScore;
 					}
 				} else {
 					response = request.text;
@@ -1670,7 +1670,7 @@ public class menuMus : MonoBehaviour {
 			// This guarantees at least one entry to split. Every entry must contain the separator,
 			// because index 1 is read unguarded below.
 			if(response == string.Empty){
-				response = userScore + ResourceStringProvider.LookupString(14385) + localScore;
+				response = playerId + ResourceStringProvider.LookupString(14385) + localScore;
 			}
 
 			string friendId = string.Empty;
@@ -1690,7 +1690,7 @@ public class menuMus : MonoBehaviour {
 					// After the player's own score has been spliced in above a friend,
 					// `hasNewEntries` is true. The player's original entry further down is then
 					// skipped, so the player appears only once, at the better position.
-					if (!hasNewEntries || (hasNewEntries && entryId != userScore.ToString())) {
+					if (!hasNewEntries || (hasNewEntries && entryId != playerId.ToString())) {
 						if(!ownerFound){
 							int parsedScore = 0;
 							// If the local best beats this entry, the player is placed here. For
@@ -1698,11 +1698,11 @@ public class menuMus : MonoBehaviour {
 							// player. `q` is then stepped back so the displaced friend is read
 							// again on the next pass and shifts down one rank.
 							if(int.TryParse(entryScore, out parsedScore) && localScore > parsedScore){
-								if(entryId == userScore.ToString()){
+								if(entryId == playerId.ToString()){
 									entryScore = localScore.ToString();
 									hasNewEntries = true;
 								}else{
-									entryId = userScore.ToString();
+									entryId = playerId.ToString();
 									entryScore = localScore.ToString();
 									hasNewEntries = true;
 									// Rewinding `q` re-reads the same entry. `ownerFound` becomes
@@ -1713,7 +1713,7 @@ public class menuMus : MonoBehaviour {
 							}
 							// Once the player's row is placed, no later entry is compared against
 							// the local score.
-							if(entryId == userScore.ToString()){
+							if(entryId == playerId.ToString()){
 								ownerFound = true;
 							}
 						}
@@ -1736,7 +1736,7 @@ public class menuMus : MonoBehaviour {
 								GameObject.Find(ResourceStringProvider.LookupString(9256) + rowIndex).transform.localScale = new Vector3(0.85f, 0.85f, 1f);
 							}
 
-							StartCoroutine(loadMusData(friendId, cacheDirectory, rowIndex, songKey));
+							StartCoroutine(loadFriendPhoto(friendId, cacheDirectory, rowIndex, songKey));
 
 							GameObject.Find(ResourceStringProvider.LookupString(9256) + rowIndex + ResourceStringProvider.LookupString(9223)).GetComponent<UnityEngine.UI.Text>().text = GameStatus.GetFriendValue (friendId);
 							GameObject.Find(ResourceStringProvider.LookupString(9256) + rowIndex + ResourceStringProvider.LookupString(9229)).GetComponent<UnityEngine.UI.Text>().text = entryScore;
@@ -1784,23 +1784,23 @@ public class menuMus : MonoBehaviour {
 		// `Codec.StringToMD5Hash` value over the other fields joined by the separator, so the field
 		// order must match the line below.
 		if (hasNewEntries) {
-			int scoreSnapshot 	= Codec.LoadInt (ResourceStringProvider.LookupString(14581));
-			string nameSnapshot 	= Codec.LoadString (ResourceStringProvider.LookupString(14576));
-			int levelSnapshot	= Codec.LoadInt (ResourceStringProvider.LookupString(15944) + songKey + scoreSuffix);
+			int playerId 	= Codec.LoadInt (ResourceStringProvider.LookupString(14581));
+			string playerName 	= Codec.LoadString (ResourceStringProvider.LookupString(14576));
+			int bestScore	= Codec.LoadInt (ResourceStringProvider.LookupString(15944) + songKey + scoreSuffix);
 			
 			WWWForm uploadForm = new WWWForm();
 			
-			uploadForm.AddField (ResourceStringProvider.LookupString(14581), scoreSnapshot);
-			uploadForm.AddField (ResourceStringProvider.LookupString(14570), nameSnapshot);
-			uploadForm.AddField (ResourceStringProvider.LookupString(14547), levelSnapshot);
+			uploadForm.AddField (ResourceStringProvider.LookupString(14581), playerId);
+			uploadForm.AddField (ResourceStringProvider.LookupString(14570), playerName);
+			uploadForm.AddField (ResourceStringProvider.LookupString(14547), bestScore);
 			
 			uploadForm.AddField (ResourceStringProvider.LookupString(15944), songKey);
 			uploadForm.AddField (ResourceStringProvider.LookupString(14559), scoreSuffix);
 			
 			uploadForm.AddField (ResourceStringProvider.LookupString(14555), unlockedCount);
-			// This joins the values in the same order as the fields added above: score, name,
-			// level, song, suffix, count.
-			uploadForm.AddField (ResourceStringProvider.LookupString(14389), Codec.StringToMD5Hash (scoreSnapshot + ResourceStringProvider.LookupString(14385) + nameSnapshot + ResourceStringProvider.LookupString(14385) + levelSnapshot + ResourceStringProvider.LookupString(14385) + songKey + ResourceStringProvider.LookupString(14385) + scoreSuffix + ResourceStringProvider.LookupString(14385) + unlockedCount));
+			// This joins the values in the same order as the fields added above: id, name, best
+			// score, song, suffix, count.
+			uploadForm.AddField (ResourceStringProvider.LookupString(14389), Codec.StringToMD5Hash (playerId + ResourceStringProvider.LookupString(14385) + playerName + ResourceStringProvider.LookupString(14385) + bestScore + ResourceStringProvider.LookupString(14385) + songKey + ResourceStringProvider.LookupString(14385) + scoreSuffix + ResourceStringProvider.LookupString(14385) + unlockedCount));
 			
 			WWW uploadRequest = new WWW (serverUrl + ResourceStringProvider.LookupString(14399), uploadForm);	 
 			
@@ -1812,7 +1812,7 @@ public class menuMus : MonoBehaviour {
 		}
 	}
 	
-	private IEnumerator loadMusData(string friendIdFb, string cacheDirectory, int rowIndex, string songKey) {
+	private IEnumerator loadFriendPhoto(string friendIdFb, string cacheDirectory, int rowIndex, string songKey) {
 		if (GameStatus.GetCachedTexture (friendIdFb) == null){
 			WWW www = new WWW (serverUrl + ResourceStringProvider.LookupString(9339) + friendIdFb + ResourceStringProvider.LookupString(9300));
 			while (!www.isDone) {
@@ -1928,7 +1928,7 @@ public class menuMus : MonoBehaviour {
 	}
 
 	private void RefreshRank() {
-		StartCoroutine(RankLd(lastRankKey, true));
+		StartCoroutine(LoadRank(lastRankKey, true));
 	}
 	
 	private void convFriendsCB(FBResult result) {
