@@ -50,7 +50,7 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 	private int tempStart;
 	private int tmpPosChanger2;
 	
-	private float gou;
+	private float amostraInicio;
 	
 	private int tamanhoArea;
 	
@@ -94,16 +94,15 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 			transparentTexture[i] = backgroundColor;
 		}
 		
-		string cash165 = string.Empty;
-		cash165 = "Carregando";
+		string texto = "Carregando";
 		if(idioma == "en") {
-			cash165 = "Loading";
+			texto = "Loading";
 		}
 		else if(idioma == "es") {
-			cash165 = "Cargando";
+			texto = "Cargando";
 		}
 		
-		GameObject.Find("tex_loading").guiText.text = cash165;
+		GameObject.Find("tex_loading").guiText.text = texto;
 		
 		// faceFB is set to 1 before loading and to 2 once plotting finishes. Still finding 1 here
 		// means the last load never got that far, so the memory note and the upgrade panel are
@@ -113,38 +112,38 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 			// The memory note appears only below 550 MB of system memory.
 			if(SystemInfo.systemMemorySize < 550) {
 			
-				cash165 = "Sua memória pode não ser suficiente para exibir a forma de onda. Caso exiba erros, utilize a versão Full.";
+				texto = "Sua memória pode não ser suficiente para exibir a forma de onda. Caso exiba erros, utilize a versão Full.";
 				if(idioma == "en") {
-					cash165 = "Your device memory is not enough for waveform. เหay presents error. Use the Full version if you are having any issue.";
+					texto = "Your device memory is not enough for waveform. เหay presents error. Use the Full version if you are having any issue.";
 				}
 				else if(idioma == "es") {
-					cash165 = "Su memoria del dispositivo no es suficiente para la forma de onda. Uso de versión Full podría presentar errores. Si tienes algún problema no olvides utilizar la versión completa.";
+					texto = "Su memoria del dispositivo no es suficiente para la forma de onda. Uso de versión Full podría presentar errores. Si tienes algún problema no olvides utilizar la versión completa.";
 				}
 				
-				GameObject.Find("AnyInt").guiText.text = cash165 + " | Memoria: " + SystemInfo.systemMemorySize + "MB";
+				GameObject.Find("AnyInt").guiText.text = texto + " | Memoria: " + SystemInfo.systemMemorySize + "MB";
 			}
 			
-			cash165 = "Você gosta do nosso jogo? Considere comprar a versão Full para ser ainda melhor! É de graça!";
+			texto = "Você gosta do nosso jogo? Considere comprar a versão Full para ser ainda melhor! É de graça!";
 			if(idioma == "en") {
-				cash165 = "If you like this game please consider purchasing the Full version. It's for free!";
+				texto = "If you like this game please consider purchasing the Full version. It's for free!";
 			}
 			else if(idioma == "es") {
-				cash165 = "Si te gusta nuestro juego considera comprar la versión completa que es más divertida! Es gratis!";
+				texto = "Si te gusta nuestro juego considera comprar la versión completa que es más divertida! Es gratis!";
 			}
 			
-			GameObject.Find("tex_compreAgora").guiText.text = cash165;
+			GameObject.Find("tex_compreAgora").guiText.text = texto;
 			
 			estadoApp = 1;
 			
-			cash165 = "Remover Anúncios";
+			texto = "Remover Anúncios";
 			if(idioma == "en") {
-				cash165 = "Remove Ads";
+				texto = "Remove Ads";
 			}
 			else if(idioma == "es") {
-				cash165 = "Remover Anuncios";
+				texto = "Remover Anuncios";
 			}
 			
-			GameObject.Find("tex_estadoSair").guiText.text = cash165;
+			GameObject.Find("tex_estadoSair").guiText.text = texto;
 		
 			GameObject.Find("QuadNavFull").transform.position = new Vector3(0, 0, 0);
 			GameObject.Find("ButtonFullPause").GetComponent<Animator>().Play("pauseEsc");
@@ -194,15 +193,15 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 		// The player's tracks are MPEG; image generation loads a test WAV.
 		audio.clip = music.GetAudioClip(false, false, geraImg ? AudioType.WAV : AudioType.MPEG);
 		
-		string cash166 = "Gerando Visualização";
+		string texto = "Gerando Visualização";
 		if(idioma == "en") {
-			cash166 = "Buiding Visualization";
+			texto = "Buiding Visualization";
 		}
 		else if(idioma == "es") {
-			cash166 = "Generando Visualizacion";
+			texto = "Generando Visualizacion";
 		}
 		
-		GameObject.Find("tex_loading").guiText.text = cash166;
+		GameObject.Find("tex_loading").guiText.text = texto;
 		
 		if(!geraImgF) {
 			PlotAudioDataPreview(audio.clip, false);
@@ -278,22 +277,22 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 		if(clip.channels != plot_channels || clip.frequency != plot_sample_rate) {
 			float tfConversion = 0;
 			
-			tfConversion = (float)tmpInicio / (float)plot_channels / (float)plot_sample_rate;
-			tfConversion = tfConversion * (float)clip.channels * (float)clip.frequency;
+			tfConversion = (float)tmpInicio / plot_channels / plot_sample_rate;
+			tfConversion = tfConversion * clip.channels * clip.frequency;
 			
 			tmpInicio = (int)tfConversion;
 			
 			tfConversion = 0;
 			
-			tfConversion = (float)tmpFinal / (float)plot_channels / (float)plot_sample_rate;
-			tfConversion = tfConversion * (float)clip.channels * (float)clip.frequency;
+			tfConversion = (float)tmpFinal / plot_channels / plot_sample_rate;
+			tfConversion = tfConversion * clip.channels * clip.frequency;
 			
 			tmpFinal = (int)tfConversion;
 		}
 		
 		if(geraFinal) {
 			// Turns the chosen start offset, in seconds, into interleaved samples.
-			gou = posInicio * clip.frequency * clip.channels;
+			amostraInicio = posInicio * clip.frequency * clip.channels;
 		}
 		
 		// If the saved end lies past the clip, plotting stops here and the "reduce audio time"
@@ -308,27 +307,27 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 			tempoMaximo = true;
 			estadoApp = 0;
 		
-			string cash166 = "Diminuir tempo do audio";
+			string texto = "Diminuir tempo do audio";
 			
 			if(idioma == "en") {
-				cash166 = "Reduce audio time";
+				texto = "Reduce audio time";
 			}
 			else if(idioma == "es") {
-				cash166 = "Reducir tiempo de audio";
+				texto = "Reducir tiempo de audio";
 			}
 			
-			GameObject.Find("tex_compreAgora").guiText.text = cash166;
+			GameObject.Find("tex_compreAgora").guiText.text = texto;
 			
-			cash166 = "Ok, pode gerar.";
+			texto = "Ok, pode gerar.";
 			
 			if(idioma == "en") {
-				cash166 = "Ok, Done.";
+				texto = "Ok, Done.";
 			}
 			else if(idioma == "es") {
-				cash166 = "Ok, hecho.";
+				texto = "Ok, hecho.";
 			}
 			
-			GameObject.Find("tex_estadoSair").guiText.text = cash166;
+			GameObject.Find("tex_estadoSair").guiText.text = texto;
 			
 			GameObject.Find("QuadNavFull").transform.position = new Vector3(0, 0, 0);
 			GameObject.Find("ButtonFullPause").GetComponent<Animator>().Play("pauseEsc");
@@ -348,7 +347,7 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 		if (cntEstado == 0) areaPosicoes = new int[10];
 		
 		if(!geraFinal) 	tempStart = tmpInicio;
-		else tempStart = tmpFinal - (int)gou;
+		else tempStart = tmpFinal - (int)amostraInicio;
 		
 		// Ten chunk starts from three thirds before tempStart to six after. Chunks 0-2 go to tex,
 		// 3-5 to tex2 (starting at tempStart) and 6-8 to tex3. Chunk 9 only bounds the loop of
@@ -374,7 +373,7 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 		
 		// 0.1 s of interleaved samples, for example 8820 at 44100 Hz stereo. This is how long the
 		// signal must stay quiet before the end is taken as found.
-		int estabilizaValor = (int)((float)0.1 * clip.frequency * clip.channels);
+		int estabilizaValor = (int)(0.1f * clip.frequency * clip.channels);
 		
 		// The quiet check only runs in the last 2 s, which is 176400 samples at 44100 Hz stereo.
 		int estabilizaValor2 = 2 * clip.frequency * clip.channels;
@@ -564,7 +563,7 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 
 					// Works out to duracao * x - duracao / 2. With duracao 15: x = -0.5 gives -15
 					// s, 0.5 gives 0 and 1.5 gives 15 s.
-					float tempNumb = (float)(((float)duracao / 2) * (float)(((float)GameObject.Find("baranca").transform.position.x * 100) / 0.5f) / 100 - (float)duracao / 2);
+					float tempNumb = (float)duracao / 2 * (GameObject.Find("baranca").transform.position.x * 100 / 0.5f) / 100 - (float)duracao / 2;
 					
 					if (cntEstado == 1) {
 						posInicio = tempNumb;
@@ -590,9 +589,9 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 								Codec.SetValue("customDuracaoRange", posInicio);
 								Codec.SetValue("customDuracaoRange_Pos2", posFim);
 								// The keys match those read back in PlotAudioDataPreview.
-								string cash166 = "tempInicio=" + posInicio.ToString(numberFormat) + ";" + "tempFinal=" + posFim.ToString(numberFormat) + ";" + "duracaoMusSinc=" + Codec.LoadString(ResourceStringProvider.LookupString(11373));
+								string conteudoSetup = "tempInicio=" + posInicio.ToString(numberFormat) + ";" + "tempFinal=" + posFim.ToString(numberFormat) + ";" + "duracaoMusSinc=" + Codec.LoadString(ResourceStringProvider.LookupString(11373));
 								
-								FileHelper.WriteAllText(superPath + "/Android/data/syvilia.alphabeatbox.bright/files/" + Codec.LoadString(ResourceStringProvider.LookupString(11345)) + ResourceStringProvider.LookupString(12464), cash166);
+								FileHelper.WriteAllText(superPath + "/Android/data/syvilia.alphabeatbox.bright/files/" + Codec.LoadString(ResourceStringProvider.LookupString(11345)) + ResourceStringProvider.LookupString(12464), conteudoSetup);
 								fadeScript.FadeToLevel("bandTempe");
 							}
 						}
@@ -635,16 +634,16 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 	}
 
 	IEnumerator solveData(){
-		string cash166 = ResourceStringProvider.LookupString(6426);
+		string texto = ResourceStringProvider.LookupString(6426);
 		
 		if(idioma == "en") {
-			cash166 = ResourceStringProvider.LookupString(6415);
+			texto = ResourceStringProvider.LookupString(6415);
 		}
 		else if(idioma == "es") {
-			cash166 = ResourceStringProvider.LookupString(6517);
+			texto = ResourceStringProvider.LookupString(6517);
 		}
 		
-		GameObject.Find("tex_loading").guiText.text = cash166;
+		GameObject.Find("tex_loading").guiText.text = texto;
 		fadeScript.FadeToLevel(ResourceStringProvider.LookupString(14472));
 		
 		// Gives the fade started above time to cover the screen before the state changes.
@@ -659,13 +658,13 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 		}
 		else if(cntEstado == 1) {
 			
-			cash166 = "Atualizando preview";
+			texto = "Atualizando preview";
 			
 			if(idioma == "en") {
-				cash166 = "Updating Preview";
+				texto = "Updating Preview";
 			}
 			else if(idioma == "es") {
-				cash166 = "Actualizando Preview";
+				texto = "Actualizando Preview";
 			}
 			
 			cntEstado = 2;
@@ -673,7 +672,7 @@ public class AudioWaveFormVisualizer : MonoBehaviour {
 			
 			GameObject.Find(ResourceStringProvider.LookupString(7186)).guiText.enabled = true;
 			GameObject.Find(ResourceStringProvider.LookupString(7196)).guiTexture.enabled = true;
-			GameObject.Find(ResourceStringProvider.LookupString(7186)).guiText.text = cash166;
+			GameObject.Find(ResourceStringProvider.LookupString(7186)).guiText.text = texto;
 			// 0.5 maps to an offset of 0 s.
 			GameObject.Find("baranca").transform.position = new Vector3(0.5f, 0, 0);
 			GameObject.Find("System").GetComponent<musSincText>().ReloadImage();
