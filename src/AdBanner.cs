@@ -2,8 +2,6 @@ using UnityEngine;
 
 public class AdBanner
 {
-	public delegate void UiRunnable();
-	
 	/// <summary>
 	/// Bit flags OR-ed together for setSystemUiVisibility.
 	/// </summary>
@@ -62,7 +60,7 @@ public class AdBanner
 		// Android) it stays 0.
 		if (OSpos >= 0)
 		{
-			androidSdk = int.Parse(OSversion.Substring(OSpos + 4,2).ToString());
+			androidSdk = int.Parse(OSversion.Substring(OSpos + 4,2));
 		}
 		
 		immersive = stickyImmersive;
@@ -76,7 +74,7 @@ public class AdBanner
 				activity = playerjavaClass.GetStatic<AndroidJavaObject>("currentActivity");
 				window = activity.Call<AndroidJavaObject>("getWindow");
 				view = window.Call<AndroidJavaObject>("getDecorView");
-				activity.Call("runOnUiThread", new AndroidJavaRunnable(new UiRunnable(ApplyImmersiveMode).Invoke) );
+				activity.Call("runOnUiThread", new AndroidJavaRunnable(ApplyImmersiveMode) );
 			}
 		}
 	}

@@ -27,7 +27,7 @@ public class PathProvider
 					{
 						secondPath = secondDir.Call<string>(ResourceStringProvider.LookupString(13859));
 					}
-					using (AndroidJavaObject deviceDir = activity.Call<AndroidJavaObject>(ResourceStringProvider.LookupString(13830), (object[])null))
+					using (AndroidJavaObject deviceDir = activity.Call<AndroidJavaObject>(ResourceStringProvider.LookupString(13830), null))
 					{
 						devicePath = deviceDir.Call<string>(ResourceStringProvider.LookupString(13859));
 					}

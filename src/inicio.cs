@@ -29,7 +29,7 @@ public class inicio : MonoBehaviour {
 	private bool useAmazonStore;
 	private float y1;
 	private float x1;
-	private float finalPixels;
+	private float screenInches;
 	private float nextTouchTime;
 	public GameObject audioSrc;
 	/// <summary>
@@ -82,13 +82,12 @@ public class inicio : MonoBehaviour {
 		}
 		
 		
-		int processadores = 0;
-		processadores = SystemInfo.processorCount;
+		int processadores = SystemInfo.processorCount;
 		x1=0f;
 		y1 =0f;
-		finalPixels = 0f;
-		int resIgnore = 0;
-		int endAutoy = 0;
+		screenInches = 0f;
+		int resWidth = 0;
+		int resHeight = 0;
 		if(Application.platform != RuntimePlatform.WindowsEditor)
 		{
 			string AndroidVER = SystemInfo.operatingSystem;
@@ -96,7 +95,7 @@ public class inicio : MonoBehaviour {
 			int v1 = AndroidVER.IndexOf("API-");
 			// Reads the two digits after "API-" in the OS string; if "API-" is absent, IndexOf
 			// returns -1 and this reads from index 3; TryParse leaves 0 on failure.
-			int.TryParse(AndroidVER.Substring(v1+4,2).ToString(), out AndroidVer);
+			int.TryParse(AndroidVER.Substring(v1+4,2), out AndroidVer);
 			PlayerPrefs.SetInt("apiVersion", AndroidVer);
 			
 			if(AndroidVer>18)
@@ -112,51 +111,51 @@ public class inicio : MonoBehaviour {
 			{
 				y1 = Mathf.Pow(AndroidReflection.HeightPixels / AndroidReflection.YDPI, 2);
 				x1 = Mathf.Pow(AndroidReflection.WidthPixels / AndroidReflection.XDPI, 2);
-				finalPixels = Mathf.Sqrt(y1 + x1);
+				screenInches = Mathf.Sqrt(y1 + x1);
 			}
 			else
 			{
 				y1 = Mathf.Pow((float) AndroidReflection.HeightPixels / (float) AndroidReflection.DensityDPI, 2);
 				x1 = Mathf.Pow((float) AndroidReflection.WidthPixels / (float) AndroidReflection.DensityDPI, 2);
-				finalPixels = Mathf.Sqrt(y1 + x1);
+				screenInches = Mathf.Sqrt(y1 + x1);
 			}
 		}
 
 		// A zero dpi can produce NaN; store 0 so the size test below treats it as small.
-		if (float.IsNaN(finalPixels))
+		if (float.IsNaN(screenInches))
 		{
-			finalPixels = 0;
+			screenInches = 0;
 		}
-		PlayerPrefs.SetFloat("IAMAYO",finalPixels);
+		PlayerPrefs.SetFloat("IAMAYO",screenInches);
 
 		// Chosen only on first run; later runs reuse the stored pair so the resolution stays
 		// fixed.
 		if(PlayerPrefs.GetInt("resWidth") == 0)
 		{
 			// Widths map to 16:9 targets; 0 in the prefs means "not chosen yet".
-			if(Screen.width < 321)	{	resIgnore = 432;		endAutoy = 243;	}
-			else if(Screen.width < 481)	{ resIgnore = 576;		endAutoy = 324;	}
-			else if(Screen.width < 801)	{ resIgnore = 864;		endAutoy = 486;	}
-			else if(Screen.width < 961)	{ resIgnore = 960;		endAutoy = 540;	}
+			if(Screen.width < 321)	{	resWidth = 432;		resHeight = 243;	}
+			else if(Screen.width < 481)	{ resWidth = 576;		resHeight = 324;	}
+			else if(Screen.width < 801)	{ resWidth = 864;		resHeight = 486;	}
+			else if(Screen.width < 961)	{ resWidth = 960;		resHeight = 540;	}
 			else if(Screen.width < 1281)	{
 				// 1281 px wide and under: full 1280x720 only for screens over 6 inches with more
 				// than one core, else 960x540.
-				if(finalPixels > 6 && processadores > 1)	{	resIgnore = 1280;		endAutoy = 720;	}
-				else	{	resIgnore = 960;		endAutoy = 540;	}
+				if(screenInches > 6 && processadores > 1)	{	resWidth = 1280;		resHeight = 720;	}
+				else	{	resWidth = 960;		resHeight = 540;	}
 			}
-			else	{	resIgnore = 1280;		endAutoy = 720;	}
+			else	{	resWidth = 1280;		resHeight = 720;	}
 
-			PlayerPrefs.SetInt("resWidth", resIgnore);
-			PlayerPrefs.SetInt("resHeight", endAutoy);
+			PlayerPrefs.SetInt("resWidth", resWidth);
+			PlayerPrefs.SetInt("resHeight", resHeight);
 		}
 		else
 		{
-			resIgnore = PlayerPrefs.GetInt("resWidth");
-			endAutoy = PlayerPrefs.GetInt("resHeight");
+			resWidth = PlayerPrefs.GetInt("resWidth");
+			resHeight = PlayerPrefs.GetInt("resHeight");
 		}
 
 
-		Screen.SetResolution(resIgnore, endAutoy, false);
+		Screen.SetResolution(resWidth, resHeight, false);
 
 		GameObject.Find("logod51d").GetComponent<Animator>().Play("logoShow");
 		GameObject.Find("botaoNao").GetComponent<Animator>().Play("idle");
@@ -165,7 +164,7 @@ public class inicio : MonoBehaviour {
 		if(Application.internetReachability.ToString() != "NotReachable")
 		{
 			lastCheckDay = PlayerPrefs.GetInt("DiaComecou");
-			StartCoroutine(inicioEvento());
+			StartCoroutine(checkVersion());
 
 		}
 
@@ -268,7 +267,7 @@ public class inicio : MonoBehaviour {
 					SettingsOpen = false;
 					// The panel moves off screen after 0.3 s, letting the hide animations play
 					// first.
-					StartCoroutine(seuEvento("Panel", 0.3f));
+					StartCoroutine(moveAwayAfter("Panel", 0.3f));
 					nextTouchTime = Time.realtimeSinceStartup + 0.5f;
 					GameObject.Find("botaoNao").GetComponent<Animator>().Play("botaoShow");
 					GameObject.Find("logod51d").GetComponent<Animator>().Play("logoShow");
@@ -453,7 +452,7 @@ public class inicio : MonoBehaviour {
 		LanguageCode = IDIOM;
 	}
 
-	IEnumerator seuEvento( string TargetName, float Delay)
+	IEnumerator moveAwayAfter( string TargetName, float Delay)
 	{
 		yield return new WaitForSeconds(Delay);
 		GameObject.Find(TargetName).transform.position = new Vector3(10,0,0);
@@ -462,7 +461,7 @@ public class inicio : MonoBehaviour {
 	/// Runs at most once per day: the day is saved only when a newer version is found, so without
 	/// an update it checks on every start.
 	/// </summary>
-	IEnumerator inicioEvento()
+	IEnumerator checkVersion()
 	{	
 		int parsedValue =0;
 		int remoteValue;

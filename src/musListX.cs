@@ -546,8 +546,8 @@ public class musListX : MonoBehaviour {
 		MusJaOK = true;
 	}
 	
-	public string GetCell(int vOpt, int fOpt){
-		return (mSData[vOpt,fOpt]);
+	public string GetCell(int row, int column){
+		return (mSData[row,column]);
 	}
 	
 	public int GetRowCount(){
