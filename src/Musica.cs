@@ -202,7 +202,7 @@ public class Musica : MonoBehaviour
 	
 	public float GetSampleTime ()
 	{
-		return getCutFloat ((float) audio.timeSamples / (float) audio.clip.frequency);
+		return getCutFloat ((float) audio.timeSamples / audio.clip.frequency);
 	}
 	
 	private void updateCurrentTime()
@@ -242,7 +242,7 @@ public class Musica : MonoBehaviour
 				}
 				else
 				{
-					previousTime = ((float) audio.timeSamples / (float) audio.clip.frequency);
+					previousTime = ((float) audio.timeSamples / audio.clip.frequency);
 				}
 			}
 			
@@ -279,13 +279,13 @@ public class Musica : MonoBehaviour
 			return 0;
 		}
 		
-		float diff = previousTime - (float) audio.timeSamples / (float) audio.clip.frequency;
+		float diff = previousTime - (float) audio.timeSamples / audio.clip.frequency;
 		return diff;
 	}
 	
 	private void syncSound ()
 	{
-		previousTime = (float) audio.timeSamples / (float) audio.clip.frequency;
+		previousTime = (float) audio.timeSamples / audio.clip.frequency;
 	}
 
 	/// <summary>

@@ -115,8 +115,8 @@ public class inicio : MonoBehaviour {
 			}
 			else
 			{
-				y1 = Mathf.Pow((float) AndroidReflection.HeightPixels / (float) AndroidReflection.DensityDPI, 2);
-				x1 = Mathf.Pow((float) AndroidReflection.WidthPixels / (float) AndroidReflection.DensityDPI, 2);
+				y1 = Mathf.Pow((float) AndroidReflection.HeightPixels / AndroidReflection.DensityDPI, 2);
+				x1 = Mathf.Pow((float) AndroidReflection.WidthPixels / AndroidReflection.DensityDPI, 2);
 				screenInches = Mathf.Sqrt(y1 + x1);
 			}
 		}

@@ -1773,11 +1773,11 @@ public class menuMus : MonoBehaviour {
 		// list is sized to its rows so it can scroll. A height of 0 means it was never measured,
 		// and the list keeps the 250 × 350 set at the top.
 		if (rankPanelHeight > (rankRowCount * 55 + 25)) {
-			listTransform.GetComponent<RectTransform>().localPosition = new Vector3(0, (float)(rankPanelHeight / 2), 0);
-			listTransform.GetComponent<RectTransform>().sizeDelta = new Vector2(250f, (float)rankPanelHeight);
+			listTransform.GetComponent<RectTransform>().localPosition = new Vector3(0, rankPanelHeight / 2, 0);
+			listTransform.GetComponent<RectTransform>().sizeDelta = new Vector2(250f, rankPanelHeight);
 		} else if (rankPanelHeight != 0) {
-			listTransform.GetComponent<RectTransform>().localPosition = new Vector3(0, (float)(((rankRowCount * -55) - 25) / 2), 0);
-			listTransform.GetComponent<RectTransform>().sizeDelta = new Vector2(250f, (float)(rankRowCount * 55 + 25));
+			listTransform.GetComponent<RectTransform>().localPosition = new Vector3(0, ((rankRowCount * -55) - 25) / 2, 0);
+			listTransform.GetComponent<RectTransform>().sizeDelta = new Vector2(250f, rankRowCount * 55 + 25);
 		}
 
 		// A score is uploaded only when the local best beat a listed score. The last field is a
